@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace syraVikCOMClient.Result {
+	/// <summary>
+	/// Quote plus greeks in one row. Unlike its siblings it has no ClassInterface attribute.
+	/// </summary>
+	public class GreeksWithQuote : ResultBase{
+		public string Exchange { get; set; }
+		public string InstrumentIdentifier { get; set; }
+		public int LastTradeTime { get; set; }
+		public double BuyPrice { get; set; }
+		public double LastTradePrice { get; set; }
+		public double SellPrice { get; set; }
+		public double AverageTradedPrice { get; set; }
+		public int BuyQty { get; set; }
+		public double Close { get; set; }
+		public double High { get; set; }
+		public double Low { get; set; }
+		public int LastTradeQty { get; set; }
+		public double Open { get; set; }
+		public int OpenInterest { get; set; }
+		public double QuotationLot { get; set; }
+		public int SellQty { get; set; }
+		public int TotalQtyTraded { get; set; }
+		public double Value { get; set; }
+		public bool PreOpen { get; set; }
+		public double PriceChange { get; set; }
+		public double PriceChangePercentage { get; set; }
+		public int OpenInterestChange { get; set; }
+
+		public double IV { get; set; }
+		public double Delta { get; set; }
+		public double Theta { get; set; }
+		public double Vega { get; set; }
+		public double Gamma { get; set; }
+		public double IVVwap { get; set; }
+		public double Vanna { get; set; }
+		public double Charm { get; set; }
+		public double Speed { get; set; }
+		public double Zomma { get; set; }
+		public double Color { get; set; }
+		public double Volga { get; set; }
+		public double Veta { get; set; }
+		public double ThetaGammaRatio { get; set; }
+		public double ThetaVegaRatio { get; set; }
+		public double DTR { get; set; }
+		public override string[] GetCsvLines() {
+			var lines = new List<string> ();
+			lines.Add (String.Join (",", new string[]{"Exchange", "InstrumentIdentifier","LastTradeTime","AverageTradedPrice","BuyPrice","BuyQty","Close","High","LastTradePrice","LastTradeQty","Low","Open","OpenInterest","PreOpen","QuotationLot","SellPrice","SellQty","TotalQtyTraded",
+				"Value","PriceChange","PriceChangePercentage","OpenInterestChange","IV","Delta",
+				"Theta",
+				"Vega",
+				"Gamma",
+				"IVVwap",
+				"Vanna",
+				"Charm",
+				"Speed",
+				"Zomma",
+				"Color",
+				"Volga",
+				"Veta",
+				"ThetaGammaRatio",
+				"ThetaVegaRatio",
+				"DTR"}));
+			// PreOpen is lowercased to true or false. Prices use "0.##", so 101.256 prints as
+			// 101.26.
+			lines.Add (String.Join (",", new object[]{Exchange,InstrumentIdentifier,LastTradeTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture),
+				AverageTradedPrice.ToString(_numFormat),
+				BuyPrice.ToString(_numFormat),
+				BuyQty,
+				Close.ToString(_numFormat),
+				High.ToString(_numFormat),
+				LastTradePrice.ToString(_numFormat),
+				LastTradeQty,
+				Low.ToString(_numFormat),
+				Open.ToString(_numFormat),
+				OpenInterest,
+				PreOpen.ToString().ToLower(),
+				QuotationLot.ToString(_numFormat),
+				SellPrice.ToString(_numFormat),
+				SellQty,
+				TotalQtyTraded,
+				Value.ToString(_numFormat),
+				PriceChange.ToString(_numFormat),
+				PriceChangePercentage.ToString(_numFormat),
+				OpenInterestChange,
+				IV.ToString(_numFormat),
+				Delta.ToString(_numFormat),
+				Theta.ToString(_numFormat),
+				Vega.ToString(_numFormat),
+				Gamma.ToString(_numFormat),
+				IVVwap.ToString(_numFormat),
+				Vanna.ToString(_numFormat),
+				Charm.ToString(_numFormat),
+				Speed.ToString(_numFormat),
+				Zomma.ToString(_numFormat),
+				Color.ToString(_numFormat),
+				Volga.ToString(_numFormat),
+				Veta.ToString(_numFormat),
+				ThetaGammaRatio.ToString(_numFormat),
+				ThetaVegaRatio.ToString(_numFormat),
+				DTR.ToString(_numFormat)}));
+			return lines.ToArray ();
+		}
+	}
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+namespace syraVikCOMClient.Result {
+	/// <summary>
+	/// One OHLC candle from history.
+	/// </summary>
+	[ClassInterface(ClassInterfaceType.AutoDual)]
+	public class HistoryOHLC : ResultBase {
+		// Date time, tl
+		public int LastTradeTime { get; set; }
+	  // Quotation lot, tl
+		public int QuotationLot { get; set; }
+		// Total Quantity trade aggregated at that price, tl
+		public int TradedQty { get; set; }
+		// Open Interest, tl
+		public int OpenInterest { get; set; }
+		public double Open { get; set; }
+		public double High { get; set; }
+		public double Low { get; set; }
+		public double Close { get; set; }
+
+		public override string[] GetCsvLines() {
+			var lines = new List<string> ();
+			lines.Add (String.Join (",", new string[]{"LastTradeTime", "QuotationLot","TradedQty","OpenInterest","Open","High","Low","Close"}));
+			// LastTradeTime is an int, so the date-like pattern is applied as a numeric format,
+			// not a calendar date.
+			lines.Add (String.Join (",", new object[]{LastTradeTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture), QuotationLot, TradedQty,OpenInterest,Open,High,Low,Close}));
+			return lines.ToArray ();
+		}
+	}
+}

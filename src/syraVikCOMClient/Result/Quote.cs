@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+namespace syraVikCOMClient.Result {
+	/// <summary>
+	/// Live quote for one instrument.
+	/// </summary>
+	[ClassInterface(ClassInterfaceType.AutoDual)]
+	public class Quote : ResultBase {
+		public string Exchange {
+			get;
+			set;
+		}
+
+		public string InstrumentIdentifier {
+			get;
+			set;
+		}
+
+		public int LastTradeTime {
+			get;
+			set;
+		}
+
+		public int ServerTime {
+			get;
+			set;
+		}
+
+		public double AverageTradedPrice {
+			get;
+			set;
+		}
+
+		public double BuyPrice {
+			get;
+			set;
+		}
+
+		public int BuyQty {
+			get;
+			set;
+		}
+
+		public double Close {
+			get;
+			set;
+		}
+
+		public double High {
+			get;
+			set;
+		}
+
+		public double Low {
+			get;
+			set;
+		}
+
+		public double LastTradePrice {
+			get;
+			set;
+		}
+
+		public int LastTradeQty {
+			get;
+			set;
+		}
+
+		public double Open {
+			get;
+			set;
+		}
+
+		public int OpenInterest {
+			get;
+			set;
+		}
+
+		public double QuotationLot {
+			get;
+			set;
+		}
+
+		public double SellPrice {
+			get;
+			set;
+		}
+
+		public int SellQty {
+			get;
+			set;
+		}
+
+		public int TotalQtyTraded {
+			get;
+			set;
+		}
+
+		public double Value {
+			get;
+			set;
+		}
+
+		public bool PreOpen {
+			get;
+			set;
+		}
+
+		public string BackadjustedInstrumentIdentifier { get; set; }
+
+		public double PriceChange { get; set; }
+		public double PriceChangePercentage { get; set; }
+		public int OpenInterestChange { get; set; }
+
+		public override string[] GetCsvLines() {
+			var lines = new List<string> ();
+			lines.Add (String.Join (",", new string[]{"Exchange", "InstrumentIdentifier","LastTradeTime","ServerTime","AverageTradedPrice","BuyPrice","BuyQty","Close","High","Low","LastTradePrice","LastTradeQty","Open","OpenInterest","QuotationLot","SellPrice","SellQty","TotalQtyTraded","Value","PreOpen","BackadjustedInstrumentIdentifier","PriceChange","PriceChangePercentage","OpenInterestChange"}));
+			// Keep in step with the header; both time fields are ints that go through a numeric
+			// format.
+			lines.Add (String.Join (",", new object[]{Exchange,InstrumentIdentifier,LastTradeTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture),ServerTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture),AverageTradedPrice,BuyPrice,BuyQty,Close,High,Low,LastTradePrice,LastTradeQty,Open,OpenInterest,QuotationLot,SellPrice,SellQty,TotalQtyTraded,Value,PreOpen,BackadjustedInstrumentIdentifier, PriceChange, PriceChangePercentage, OpenInterestChange}));
+			return lines.ToArray ();
+		}
+	}
+}
