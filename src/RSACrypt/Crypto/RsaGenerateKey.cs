@@ -92,8 +92,7 @@ namespace RSACrypt.Crypto
             if (array.Length < length)
             {
                 byte[] newarray = new byte[length];
-                newarray[0] = 0;
-                Array.Copy(array, 0, newarray, 1, array.Length);
+                Array.Copy(array, 0, newarray, length - array.Length, array.Length);
                 return newarray;
             }
             return array;

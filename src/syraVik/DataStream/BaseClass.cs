@@ -7,9 +7,6 @@ using System.Text;
 using System.Collections;
 using System.Globalization;
 using syraVik.DataStream;
-using syraVik.DataStream.Instrument;
-using syraVik.DataStream.DataSnapShot;
-using syraVik.DataStream.PortfoliosData;
 namespace syraVik.DataStream
 {
     #region ResultSet

@@ -13,7 +13,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetInstrumentTypesRequest; }
+            get { return (byte)Factory.MsgID.InstrumentTypesRequest; }
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace syraVik.DataStream
         /// </summary>
         public DS_InstrumentTypesRequest(byte[] value, byte[] AES_key = null)
         {
-            var body = Factory.GetPacketBody(MsgID, value, AES_key, withHeartbeat: false);
+            var body = Factory.GetPacketBody(MsgID, value, AES_key, false);
             if (body != null)
             {
                 var reader = new BytesReader(body);
@@ -55,7 +55,7 @@ namespace syraVik.DataStream
             w.SetData(Exchange);
             w.SetData(UserTag);
 
-            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, withHeartbeat: false);
+            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, false);
         }
     }
 
@@ -67,7 +67,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetInstrumentTypesResult; }
+            get { return (byte)Factory.MsgID.InstrumentTypesResult; }
         }
 
         public override string RefState

@@ -14,7 +14,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetLastQuoteRequest; }
+            get { return (byte)Factory.MsgID.LastQuoteRequest; }
         }
 
         public override string RefState
@@ -49,7 +49,7 @@ namespace syraVik.DataStream
         /// </summary>
         public DS_LastQuoteRequest(byte[] value, byte[] AES_key = null)
         {
-            var body = Factory.GetPacketBody(MsgID, value, AES_key, withHeartbeat: false);
+            var body = Factory.GetPacketBody(MsgID, value, AES_key, false);
             if (body != null)
             {
                 var reader = new BytesReader(body);
@@ -68,7 +68,7 @@ namespace syraVik.DataStream
             w.SetData(Delay);
             w.SetData(IsShortIdentifier);
 
-            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, withHeartbeat: false);
+            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, false);
         }
     }
 
@@ -81,7 +81,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetLastQuoteResult; }
+            get { return (byte)Factory.MsgID.LastQuoteResult; }
         }
 
         public override string RefState
@@ -156,7 +156,7 @@ namespace syraVik.DataStream
         /// </summary>
         public DS_LastQuoteResult(byte[] value, byte[] AES_key = null)
         {
-            var body = Factory.GetPacketBody(MsgID, value, AES_key, withHeartbeat: false);
+            var body = Factory.GetPacketBody(MsgID, value, AES_key, false);
             if (body != null)
             {
                 var reader = new BytesReader(body);
@@ -221,7 +221,7 @@ namespace syraVik.DataStream
             w.SetData(PriceChangePercentage);
             w.SetData(OpenInterestChange);
 
-            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, withHeartbeat: false);
+            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, false);
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetLastQuoteArrayRequest; }
+            get { return (byte)Factory.MsgID.LastQuoteArrayRequest; }
         }
 
         public override string RefState
@@ -383,7 +383,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetLastQuoteArrayResult; }
+            get { return (byte)Factory.MsgID.LastQuoteArrayResult; }
         }
 
         public DS_LastQuoteArrayResult() { }

@@ -14,7 +14,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetLastQuoteShortRequest; }
+            get { return (byte)Factory.MsgID.LastQuoteShortRequest; }
         }
 
         public override string RefState
@@ -47,7 +47,7 @@ namespace syraVik.DataStream
         /// </summary>
         public DS_LastQuoteShortRequest(byte[] value, byte[] AES_key = null)
         {
-            var body = Factory.GetPacketBody(MsgID, value, AES_key, withHeartbeat: false);
+            var body = Factory.GetPacketBody(MsgID, value, AES_key, false);
             if (body != null)
             {
                 var reader = new BytesReader(body);
@@ -66,7 +66,7 @@ namespace syraVik.DataStream
             w.SetData(Delay);
             w.SetData(IsShortIdentifier);
 
-            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, withHeartbeat: false);
+            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, false);
         }
     }
 
@@ -78,7 +78,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetLastQuoteShortResult; }
+            get { return (byte)Factory.MsgID.LastQuoteShortResult; }
         }
 
         public override string RefState
@@ -112,7 +112,7 @@ namespace syraVik.DataStream
         /// </summary>
         public DS_LastQuoteShortResult(byte[] value, byte[] AES_key = null)
         {
-            var body = Factory.GetPacketBody(MsgID, value, AES_key, withHeartbeat: false);
+            var body = Factory.GetPacketBody(MsgID, value, AES_key, false);
             if (body != null)
             {
                 var reader = new BytesReader(body);
@@ -138,7 +138,7 @@ namespace syraVik.DataStream
             w.SetData(LastTradePrice);
             w.SetData(SellPrice);
 
-            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, withHeartbeat: false);
+            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, false);
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetLastQuoteArrayShortRequest; }
+            get { return (byte)Factory.MsgID.LastQuoteArrayShortRequest; }
         }
 
         public override string RefState
@@ -264,7 +264,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetLastQuoteArrayShortResult; }
+            get { return (byte)Factory.MsgID.LastQuoteArrayShortResult; }
         }
 
         public override string RefState

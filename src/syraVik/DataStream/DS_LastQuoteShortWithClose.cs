@@ -14,7 +14,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetLastQuoteShortWithCloseRequest; }
+            get { return (byte)Factory.MsgID.LastQuoteShortWithCloseRequest; }
         }
 
         public override string RefState
@@ -46,7 +46,7 @@ namespace syraVik.DataStream
         /// </summary>
         public DS_LastQuoteShortWithCloseRequest(byte[] value, byte[] AES_key = null)
         {
-            var body = Factory.GetPacketBody(MsgID, value, AES_key, withHeartbeat: false);
+            var body = Factory.GetPacketBody(MsgID, value, AES_key, false);
             if (body != null)
             {
                 var reader = new BytesReader(body);
@@ -65,7 +65,7 @@ namespace syraVik.DataStream
             w.SetData(Delay);
             w.SetData(IsShortIdentifier);
 
-            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, withHeartbeat: false);
+            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, false);
         }
     }
 
@@ -77,7 +77,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetLastQuoteShortWithCloseResult; }
+            get { return (byte)Factory.MsgID.LastQuoteShortWithCloseResult; }
         }
 
         public override string RefState
@@ -114,7 +114,7 @@ namespace syraVik.DataStream
         /// </summary>
         public DS_LastQuoteShortWithCloseResult(byte[] value, byte[] AES_key = null)
         {
-            var body = Factory.GetPacketBody(MsgID, value, AES_key, withHeartbeat: false);
+            var body = Factory.GetPacketBody(MsgID, value, AES_key, false);
             if (body != null)
             {
                 var reader = new BytesReader(body);
@@ -142,7 +142,7 @@ namespace syraVik.DataStream
             w.SetData(LastTradePrice);
             w.SetData(SellPrice);
 
-            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, withHeartbeat: false);
+            return Factory.CompletePacket(MsgID, w.GetBytes(), AES_key, false);
         }
 
         /// <summary>

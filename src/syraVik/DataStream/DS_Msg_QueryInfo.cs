@@ -1,4 +1,3 @@
-using talviRel.PacketManagement;
 using System.Runtime.InteropServices;
 
 namespace syraVik.DataStream

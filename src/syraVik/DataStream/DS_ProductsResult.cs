@@ -13,7 +13,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)PackageID.GetProductsResult; }
+            get { return (byte)Factory.MsgID.ProductsResult; }
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ namespace syraVikCOMClient.Helpers {
 	/// <summary>
 	/// Converts Unix seconds at a fixed +5:30 offset with no daylight saving.
 	/// </summary>
-	class UNIX {
+	static class UNIX {
 		public static DateTime FromUnixTime(int unixTime) {
 			var epoch = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 			var secOffset = 5.5 * 60 * 60;
@@ -20,7 +20,7 @@ namespace syraVikCOMClient.Helpers {
 		/// <summary>
 		/// Inverse of FromUnixTime; dates at or before the epoch give 0.
 		/// </summary>
-		public static int ToUnixTime(DateTime date) {
+		public static int ToUnixTime(this DateTime date) {
 			int result = 0;
 			var epoch = new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 			if (date > epoch) {
