@@ -748,7 +748,7 @@ namespace syraVik.DataStream
                 
                 if (bl.Count > 0)
                 {
-                    BytesReader r = new BytesReader(bl[0]);
+                    BytesReader r = new BytesReader(Factory.GetPacketBody(MsgID, bl[0]));
                     this.LastTradeTime = Factory.ParseDateSpec(r.GetString());
                 }
                 

@@ -40,16 +40,18 @@ namespace syraVik.DataStream
             BytesReader br = new BytesReader(data);
             Exchange = br.GetString();
             Count = br.GetInt32();
+            Unsubscribe = br.GetBool();
         }
 
         /// <summary>
-        /// Unsubscribe is not written, so this request never carries the unsubscribe flag.
+        /// Unsubscribe is written last, after Count.
         /// </summary>
         public override byte[] GetBytes(byte[] AES_key = null)
         {
             BytesWriter bw = new BytesWriter();
             bw.SetData(Exchange);
             bw.SetData(Count);
+            bw.SetData(Unsubscribe);
             return Factory.CompletePacket(MsgID, bw.GetBytes(), AES_key);
         }
     }

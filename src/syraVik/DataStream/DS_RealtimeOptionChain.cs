@@ -60,10 +60,11 @@ namespace syraVik.DataStream
             OptionType = br.GetString();
             StrikePrice = br.GetDouble();
             Depth = br.GetInt32();
+            Unsubscribe = br.GetBool();
         }
 
         /// <summary>
-        /// Unsubscribe is not part of the payload.
+        /// Unsubscribe is written last, after Depth.
         /// </summary>
         public override byte[] GetBytes(byte[] AES_key = null)
         {
@@ -74,6 +75,7 @@ namespace syraVik.DataStream
             bw.SetData(OptionType);
             bw.SetData(StrikePrice);
             bw.SetData(Depth);
+            bw.SetData(Unsubscribe);
             return Factory.CompletePacket(MsgID, bw.GetBytes(), AES_key);
         }
     }

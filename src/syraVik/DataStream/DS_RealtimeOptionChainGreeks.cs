@@ -60,11 +60,11 @@ namespace syraVik.DataStream
             OptionType = br.GetString();
             StrikePrice = br.GetDouble();
             Depth = br.GetInt32();
+            Unsubscribe = br.GetBool();
         }
 
         /// <summary>
-        /// Unsubscribe is not serialized, so on the wire a subscribe and an unsubscribe look the
-        /// same.
+        /// Unsubscribe is written last, after Depth.
         /// </summary>
         public override byte[] GetBytes(byte[] AES_key = null)
         {
@@ -75,6 +75,7 @@ namespace syraVik.DataStream
             bw.SetData(OptionType);
             bw.SetData(StrikePrice);
             bw.SetData(Depth);
+            bw.SetData(Unsubscribe);
             return Factory.CompletePacket(MsgID, bw.GetBytes(), AES_key);
         }
     }

@@ -217,7 +217,7 @@ namespace syraVik.DataStream
 
                 var contentLength = BitConverter.ToInt32(value, indx);
 
-                if (contentLength <= 0)
+                if (contentLength < 0)
                     break;
 
                 indx += contentLength + 4;
@@ -272,7 +272,7 @@ namespace syraVik.DataStream
         {           
             byte[] buffer = null;
             int length = BitConverter.ToInt32(gzBuffer, 0);
-            if (length > 4 && length < Int32.MaxValue)
+            if (length >= 0 && length < Int32.MaxValue)
             {
                 using (var ms = new MemoryStream())
                 {
