@@ -16,9 +16,8 @@ namespace syraVikCOMClient.Result {
 		public override string[] GetCsvLines() {
 			var lines = new List<string> ();
 			lines.Add (String.Join (",", new string[]{"ServerTime", "Identifier", "Message", "Exchange"}));
-			// An int's ToString with this date-like pattern is a custom numeric format, so letters
-			// print literally and digits fill the placeholders; no date conversion happens here.
-			lines.Add (String.Join (",", new string[]{ServerTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture), Identifier, Message, Exchange}));
+			// The int time is turned back into a date before it is formatted.
+			lines.Add (String.Join (",", new string[]{Helpers.UNIX.FromUnixTime (ServerTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), Identifier, Message, Exchange}));
 			return lines.ToArray ();
 		}
 	}

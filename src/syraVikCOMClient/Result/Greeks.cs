@@ -53,7 +53,7 @@ namespace syraVikCOMClient.Result {
 			// current culture's separator applies because no culture is passed.
 			lines.Add (String.Join (",", new string[]{Exchange,
 				Token,
-				Timestamp.ToString ("M/d/yyyy h:mm:ss tt", this._culture),
+				Helpers.UNIX.FromUnixTime (Timestamp).ToString ("M/d/yyyy h:mm:ss tt", this._culture),
 				IV.ToString(_numFormat),
 				Delta.ToString(_numFormat),
 				Theta.ToString(_numFormat),

@@ -66,7 +66,7 @@ namespace syraVikCOMClient.Result {
 				"DTR"}));
 			// PreOpen is lowercased to true or false. Prices use "0.##", so 101.256 prints as
 			// 101.26.
-			lines.Add (String.Join (",", new object[]{Exchange,InstrumentIdentifier,LastTradeTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture),
+			lines.Add (String.Join (",", new object[]{Exchange,InstrumentIdentifier,Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture),
 				AverageTradedPrice.ToString(_numFormat),
 				BuyPrice.ToString(_numFormat),
 				BuyQty,

@@ -25,9 +25,8 @@ namespace syraVikCOMClient.Result {
 		public override string[] GetCsvLines() {
 			var lines = new List<string> ();
 			lines.Add (String.Join (",", new string[]{"LastTradeTime", "QuotationLot","TradedQty","OpenInterest","Open","High","Low","Close"}));
-			// LastTradeTime is an int, so the date-like pattern is applied as a numeric format,
-			// not a calendar date.
-			lines.Add (String.Join (",", new object[]{LastTradeTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture), QuotationLot, TradedQty,OpenInterest,Open,High,Low,Close}));
+			// LastTradeTime is an int, so it is turned back into a date before it is formatted.
+			lines.Add (String.Join (",", new object[]{Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), QuotationLot, TradedQty,OpenInterest,Open,High,Low,Close}));
 			return lines.ToArray ();
 		}
 	}

@@ -30,9 +30,8 @@ namespace syraVikCOMClient.Result {
 		public override string[] GetCsvLines() {
 			var lines = new List<string> ();
 			lines.Add (String.Join (",", new string[]{"LastTradeTime", "LastTradePrice","QuotationLot","TradedQty","OpenInterest","BuyPrice","BuyQty","SellPrice","SellQty"}));
-			// Column order must match the header above; the int time uses the pattern as a numeric
-			// format.
-			lines.Add (String.Join (",", new object[]{LastTradeTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture), LastTradePrice, QuotationLot, TradedQty,OpenInterest,BuyPrice,BuyQty,SellPrice,SellQty}));
+			// Column order must match the header above; the int time is formatted as a date.
+			lines.Add (String.Join (",", new object[]{Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), LastTradePrice, QuotationLot, TradedQty,OpenInterest,BuyPrice,BuyQty,SellPrice,SellQty}));
 			return lines.ToArray ();
 		}
 	}

@@ -17,8 +17,8 @@ namespace syraVikCOMClient.Result {
 		public override string[] GetCsvLines() {
 			var lines = new List<string> ();
 			lines.Add (String.Join (",", new string[]{"ServerTime", "SessionID","MarketType","Exchange"}));
-			// The int ServerTime uses the date-like pattern as a numeric format.
-			lines.Add (String.Join (",", new object[]{ServerTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture), SessionID,MarketType,Exchange}));
+			// The int ServerTime is turned back into a date before it is formatted.
+			lines.Add (String.Join (",", new object[]{Helpers.UNIX.FromUnixTime (ServerTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), SessionID,MarketType,Exchange}));
 			return lines.ToArray ();
 		}
 	}

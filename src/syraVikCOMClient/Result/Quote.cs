@@ -118,9 +118,8 @@ namespace syraVikCOMClient.Result {
 		public override string[] GetCsvLines() {
 			var lines = new List<string> ();
 			lines.Add (String.Join (",", new string[]{"Exchange", "InstrumentIdentifier","LastTradeTime","ServerTime","AverageTradedPrice","BuyPrice","BuyQty","Close","High","Low","LastTradePrice","LastTradeQty","Open","OpenInterest","QuotationLot","SellPrice","SellQty","TotalQtyTraded","Value","PreOpen","BackadjustedInstrumentIdentifier","PriceChange","PriceChangePercentage","OpenInterestChange"}));
-			// Keep in step with the header; both time fields are ints that go through a numeric
-			// format.
-			lines.Add (String.Join (",", new object[]{Exchange,InstrumentIdentifier,LastTradeTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture),ServerTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture),AverageTradedPrice,BuyPrice,BuyQty,Close,High,Low,LastTradePrice,LastTradeQty,Open,OpenInterest,QuotationLot,SellPrice,SellQty,TotalQtyTraded,Value,PreOpen,BackadjustedInstrumentIdentifier, PriceChange, PriceChangePercentage, OpenInterestChange}));
+			// Keep in step with the header; both int time fields are formatted as dates.
+			lines.Add (String.Join (",", new object[]{Exchange,InstrumentIdentifier,Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture),Helpers.UNIX.FromUnixTime (ServerTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture),AverageTradedPrice,BuyPrice,BuyQty,Close,High,Low,LastTradePrice,LastTradeQty,Open,OpenInterest,QuotationLot,SellPrice,SellQty,TotalQtyTraded,Value,PreOpen,BackadjustedInstrumentIdentifier, PriceChange, PriceChangePercentage, OpenInterestChange}));
 			return lines.ToArray ();
 		}
 	}

@@ -28,7 +28,7 @@ namespace syraVikCOMClient.Result {
 				"Close","Period"}));
 			// Column order follows the header, not declaration order.
 			lines.Add (String.Join (",", new object[]{Exchange, InstrumentIdentifier,
-				Periodicity,LastTradeTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture), TradedQty,
+				Periodicity,Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), TradedQty,
 				OpenInterest, Open,High,Low,
 				Close, Period}));
 			return lines.ToArray ();

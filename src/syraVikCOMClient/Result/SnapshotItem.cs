@@ -27,7 +27,7 @@ namespace syraVikCOMClient.Result {
 				"OpenInterest","Open","High","Low",
 				"Close","BackadjustedInstrumentIdentifier"}));
 			lines.Add (String.Join (",", new object[]{InstrumentIdentifier, Exchange,
-				LastTradeTime.ToString ("M/d/yyyy h:mm:ss tt", this._culture), TradedQty,
+				Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), TradedQty,
 				OpenInterest, Open,High,Low,
 				Close, BackadjustedInstrumentIdentifier}));
 			return lines.ToArray ();
