@@ -241,21 +241,28 @@ namespace DataServer
             }).ToList();
         }
 
+        /// <summary>
+        /// Copies the values of the properties that both types have.
+        /// </summary>
+        public static T Copy<T>(object source) where T : new()
+        {
+            var result = new T();
+            foreach (var property in typeof(T).GetProperties().Where(x => x.CanWrite))
+            {
+                var from = source.GetType().GetProperty(property.Name);
+                if (from != null && from.PropertyType == property.PropertyType)
+                    property.SetValue(result, from.GetValue(source));
+            }
+            return result;
+        }
+
         public static DS_SnapshotResultItem SnapshotItem(Instrument instrument, DS_HistoryOHLCResultItem bar)
         {
-            return new DS_SnapshotResultItem
-            {
-                InstrumentIdentifier = instrument.Identifier,
-                Exchange = instrument.Exchange,
-                LastTradeTime = bar.LastTradeTime,
-                TradedQty = bar.TradedQty,
-                OpenInterest = bar.OpenInterest,
-                Open = bar.Open,
-                High = bar.High,
-                Low = bar.Low,
-                Close = bar.Close,
-                TokenNumber = instrument.Token
-            };
+            var item = Copy<DS_SnapshotResultItem>(bar);
+            item.InstrumentIdentifier = instrument.Identifier;
+            item.Exchange = instrument.Exchange;
+            item.TokenNumber = instrument.Token;
+            return item;
         }
 
         /// <summary>
@@ -298,35 +305,13 @@ namespace DataServer
         {
             var quote = step < 0 ? LastQuote(instrument) : Quote(instrument, step % instrument.Ticks.Count);
             var greeks = LastGreeks(instrument.Token, step) ?? new GreeksRow();
-            return new DS_OptionGreeksChainWithQuoteResult
-            {
-                Exchange = quote.Exchange,
-                InstrumentIdentifier = quote.InstrumentIdentifier,
-                LastTradeTime = quote.LastTradeTime,
-                BuyPrice = quote.BuyPrice,
-                BuyQty = quote.BuyQty,
-                SellPrice = quote.SellPrice,
-                SellQty = quote.SellQty,
-                LastTradePrice = quote.LastTradePrice,
-                LastTradeQty = quote.LastTradeQty,
-                AverageTradedPrice = quote.AverageTradedPrice,
-                Open = quote.Open,
-                High = quote.High,
-                Low = quote.Low,
-                Close = quote.Close,
-                OpenInterest = quote.OpenInterest,
-                OpenInterestChange = quote.OpenInterestChange,
-                QuotationLot = quote.QuotationLot,
-                TotalQtyTraded = quote.TotalQtyTraded,
-                Value = quote.Value,
-                PriceChange = quote.PriceChange,
-                PriceChangePercentage = quote.PriceChangePercentage,
-                IV = greeks.IV,
-                Delta = greeks.Delta,
-                Gamma = greeks.Gamma,
-                Theta = greeks.Theta,
-                Vega = greeks.Vega
-            };
+            var result = Copy<DS_OptionGreeksChainWithQuoteResult>(quote);
+            result.IV = greeks.IV;
+            result.Delta = greeks.Delta;
+            result.Gamma = greeks.Gamma;
+            result.Theta = greeks.Theta;
+            result.Vega = greeks.Vega;
+            return result;
         }
     }
 }

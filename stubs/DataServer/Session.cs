@@ -124,21 +124,6 @@ namespace DataServer
             Send(new DS_RequestAcceptResult { PaketID = request.MsgID });
         }
 
-        /// <summary>
-        /// Copies the values of the properties that both types have.
-        /// </summary>
-        private static T Copy<T>(object source) where T : new()
-        {
-            var result = new T();
-            foreach (var property in typeof(T).GetProperties().Where(x => x.CanWrite))
-            {
-                var from = source.GetType().GetProperty(property.Name);
-                if (from != null && from.PropertyType == property.PropertyType)
-                    property.SetValue(result, from.GetValue(source));
-            }
-            return result;
-        }
-
         private static List<DS_StringType> Strings(IEnumerable<string> values)
         {
             return values.Distinct().Select(x => new DS_StringType { Value = x }).ToList();
@@ -359,20 +344,20 @@ namespace DataServer
                     var realtime = new DS_RealtimeSubscriptionRequest(frame, key);
                     var realtimeOf = Known(realtime.Exchange, realtime.InstrumentIdentifier);
                     if (realtime.Unsubscribe) _used.Remove(realtimeOf); else _used.Add(realtimeOf);
-                    Subscribe(realtime, realtime.Unsubscribe, step => Copy<DS_RealtimeResult>(_data.Quote(realtimeOf, step % realtimeOf.Ticks.Count)));
+                    Subscribe(realtime, realtime.Unsubscribe, step => MarketData.Copy<DS_RealtimeResult>(_data.Quote(realtimeOf, step % realtimeOf.Ticks.Count)));
                     break;
                 case Factory.MsgID.RealtimeGreeksSubscriptionRequest:
                     var realtimeGreeks = new DS_RealtimeGreeksSubscriptionRequest(frame, key);
                     Known(realtimeGreeks.Exchange);
                     KnownGreeks(realtimeGreeks.Token);
-                    Subscribe(realtimeGreeks, realtimeGreeks.Unsubscribe, step => Copy<DS_RealtimeGreeksResult>(_data.GreeksResult(_data.LastGreeks(realtimeGreeks.Token, step))));
+                    Subscribe(realtimeGreeks, realtimeGreeks.Unsubscribe, step => MarketData.Copy<DS_RealtimeGreeksResult>(_data.GreeksResult(_data.LastGreeks(realtimeGreeks.Token, step))));
                     break;
                 case Factory.MsgID.SnapshotSubscriptionRequest:
                     var realtimeSnapshot = new DS_SnapshotSubscriptionRequest(frame, key);
                     var snapshotOf = Known(realtimeSnapshot.Exchange, realtimeSnapshot.InstrumentIdentifier);
                     Subscribe(realtimeSnapshot, realtimeSnapshot.Unsubscribe, step =>
                     {
-                        var bar = Copy<DS_RealtimeSnapshotResult>(_data.Bars(snapshotOf, (HistoryType)realtimeSnapshot.Periodicity, realtimeSnapshot.Period, step % snapshotOf.Ticks.Count).Last());
+                        var bar = MarketData.Copy<DS_RealtimeSnapshotResult>(_data.Bars(snapshotOf, (HistoryType)realtimeSnapshot.Periodicity, realtimeSnapshot.Period, step % snapshotOf.Ticks.Count).Last());
                         bar.Exchange = snapshotOf.Exchange;
                         bar.InstrumentIdentifier = snapshotOf.Identifier;
                         bar.Periodicity = realtimeSnapshot.Periodicity;
