@@ -46,7 +46,7 @@ namespace syraVikCOMClient.Tests
             {
                 while (true)
                 {
-                    var found = _calls.Where(x => x.Name == name && (match == null || match(x))).ToList();
+                    var found = Calls(name, match);
                     if (found.Count >= count)
                         return found[count - 1];
                     var left = end - DateTime.UtcNow;

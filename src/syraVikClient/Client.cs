@@ -531,18 +531,8 @@ namespace syraVikClient
                 case Factory.MsgID.ProductsResult: Raise(ProductsResult, new DS_ProductsResult(frame, key)); break;
                 case Factory.MsgID.ExpiryDatesResult: Raise(ExpiryDatesResult, new DS_ExpiryDatesResult(frame, key)); break;
                 case Factory.MsgID.StrikePricesResult: Raise(StrikePricesResult, new DS_StrikePricesResult(frame, key)); break;
-                case Factory.MsgID.HistoryOHLCResult:
-                    var ohlc = new DS_HistoryOHLCResult(frame, key);
-                    var ohlcHandler = HistoryOHLCResult;
-                    if (!_stopped && ohlcHandler != null)
-                        ohlcHandler(this, ohlc, TakeUserState(ohlc.RefState));
-                    break;
-                case Factory.MsgID.HistoryTickResult:
-                    var tick = new DS_HistoryTickResult(frame, key);
-                    var tickHandler = HistoryTickResult;
-                    if (!_stopped && tickHandler != null)
-                        tickHandler(this, tick, TakeUserState(tick.RefState));
-                    break;
+                case Factory.MsgID.HistoryOHLCResult: Raise(HistoryOHLCResult, new DS_HistoryOHLCResult(frame, key)); break;
+                case Factory.MsgID.HistoryTickResult: Raise(HistoryTickResult, new DS_HistoryTickResult(frame, key)); break;
                 case Factory.MsgID.InstrumentsResult: Raise(InstrumentsResult, new DS_InstrumentsResult(frame, key)); break;
                 case Factory.MsgID.InstrumentsOnSearchResult: Raise(InstrumentsOnSearchResult, new DS_InstrumentsOnSearchResult(frame, key)); break;
                 case Factory.MsgID.LastExchangeMessagesResultItem: Raise(LastExchangeMessagesItemResult, new DS_LastExchangeMessagesResultItem(frame, key)); break;
@@ -614,6 +604,15 @@ namespace syraVikClient
         {
             if (!_stopped && handler != null)
                 handler(this, value);
+        }
+
+        /// <summary>
+        /// A history result goes out with the requestId of the request it answers.
+        /// </summary>
+        private void Raise<T>(HistoryResultHandler<T> handler, T value) where T : QueryBase
+        {
+            if (!_stopped && handler != null)
+                handler(this, value, TakeUserState(value.RefState));
         }
 
         private void Append(params object[] value)
