@@ -73,9 +73,11 @@ namespace syraVikExample
                 var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length > 0)
                     Run(client, words[0], words.Skip(1).ToArray());
+                callback.LastCall = DateTime.Now;
             }
 
-            // Lets the answers to the last commands arrive before disconnecting.
+            // Lets the answers to the last commands arrive before disconnecting: waits while a
+            // command or a callback came less than 2 s ago.
             var end = DateTime.Now.AddSeconds(15);
             while (DateTime.Now - callback.LastCall < TimeSpan.FromSeconds(2) && DateTime.Now < end)
                 Thread.Sleep(100);
