@@ -2,8 +2,11 @@ using System;
 using System.Linq;
 using System.Numerics;
 using System.Security.Cryptography;
+using System.Threading.Tasks;
 using RSACrypt.Crypto;
+using RSACrypt.Crypto.Formater;
 using RSACrypt.Math;
+using RSACrypt.Math.Prime;
 using syraVik.DataStream;
 using Xunit;
 
@@ -102,6 +105,54 @@ namespace syraVikCOMClient.Tests
 
                 Assert.Equal(data, platform.Decrypt(cipher, false));
             }
+        }
+
+        [Fact]
+        public void SignaturesNameTheirHashAndAreCheckedAgainstIt()
+        {
+            var data = new byte[] { 1, 2, 3 };
+            var sha1 = new SHA1Managed().ComputeHash(data);
+            using (var platform = new RSACryptoServiceProvider(1024))
+            {
+                var rsa = new RsaManaged();
+                rsa.FromXmlString(platform.ToXmlString(true));
+
+                Assert.True(platform.VerifyData(data, new SHA256Managed(), rsa.SignData(data, 0, data.Length, new SHA256Managed())));
+                Assert.True(rsa.VerifyData(data, new SHA256Managed(), platform.SignData(data, new SHA256Managed())));
+                Assert.Throws<CryptoException>(() => rsa.VerifyHash(sha1, rsa.SignHash(sha1, new byte[DigestInfo.SHA1.Length])));
+            }
+        }
+
+        [Fact]
+        public void OaepInteroperatesAndRejectsAForeignLabelOrPadding()
+        {
+            var data = new byte[] { 1, 2, 3 };
+            using (var platform = new RSACryptoServiceProvider(1024))
+            {
+                var rsa = new RsaManaged();
+                rsa.FromXmlString(platform.ToXmlString(true));
+
+                Assert.Equal(data, platform.Decrypt(rsa.Encrypt(data, true), true));
+                Assert.Equal(data, rsa.Decrypt(platform.Encrypt(data, true), true));
+            }
+            var formater = new RSAESOAEPFormater();
+            Assert.Equal(data, formater.Decode(formater.Encode(data, 1024), 1024));
+            Assert.Equal(new byte[5], formater.Decode(formater.Encode(new byte[5], 1024), 1024));
+            var labelled = new RSAESOAEPFormater { Salt = new byte[] { 7 } }.Encode(data, 1024);
+            var padded = new RSAESOAEPFormater { Padding = Enumerable.Repeat((byte)0xFF, 83).ToArray() }.Encode(data, 1024);
+            Assert.Throws<FormaterException>(() => formater.Decode(labelled, 1024));
+            Assert.Throws<FormaterException>(() => formater.Decode(padded, 1024));
+        }
+
+        [Fact]
+        public void PrimesBelowTheTrialDivisionBoundAreFound()
+        {
+            var search = Task.Run(() => new PrimeNumberGenerator().GetPrime(9, 5));
+
+            Assert.True(search.Wait(10000));
+            var prime = int.Parse(search.Result.ToString());
+            Assert.InRange(prime, 256, 511);
+            Assert.DoesNotContain(Enumerable.Range(2, prime - 2), x => prime % x == 0);
         }
 
         [Fact]

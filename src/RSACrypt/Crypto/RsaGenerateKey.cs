@@ -65,12 +65,17 @@ namespace RSACrypt.Crypto
             IntBig n = P * Q;
             //Функция Эйлера.
             IntBig M = ((P - 1) * (Q - 1));
+            //Экспонента должна быть взаимно проста с фи, иначе берутся новые p и q.
+            IntBig g = Algebra.GCD(M, E);
+            if (g != 1)
+            {
+                return Generate(keybitsize);
+            }
             //(x,y) = ExtendEuclid(e, фи).
             IntBig d = Algebra.ExtendedEuclid(E, M);
             IntBig dp = d % (P - 1);
             IntBig dq = d % (Q - 1);
             IntBig qinv = Algebra.ModInverse(Q, P);
-            IntBig g = Algebra.GCD(M, E);
 
             RSAParameters rsaparams = new RSAParameters();
             rsaparams.P = P.GetBytes();

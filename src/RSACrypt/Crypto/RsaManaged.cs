@@ -144,6 +144,7 @@ namespace RSACrypt.Crypto
             //Вычислить приватный ключ.
             RsaGenerateKey generate = new RsaGenerateKey();
             rsaparameters = generate.Generate(keysize);
+            publiconly = false;
         }
 
         /// <summary>
@@ -208,7 +209,7 @@ namespace RSACrypt.Crypto
                 {
                     //Использовать дополнение заполнения RSAES-OAEP.
                     RSAESOAEPFormater formater = new RSAESOAEPFormater();
-                    data = formater.Decode(data);
+                    data = formater.Decode(data, keysize);
                 }
                 else
                 {
@@ -409,9 +410,9 @@ namespace RSACrypt.Crypto
                 {
                     returnkey = Convert.FromBase64String(childellement.Value);
                 }
-                catch (FormatException)
+                catch (FormatException fe)
                 {
-                    returnkey = null;
+                    throw new CryptoException("Error import key.", fe);
                 }
             }
             return returnkey;
@@ -472,7 +473,7 @@ namespace RSACrypt.Crypto
             {
                 HashAlgorithm hash = hashobject as HashAlgorithm;
                 byte[] hashdata = hash.ComputeHash(buffer, offset, count);
-                return SignHash(hashdata);
+                return SignHash(hashdata, GetDigestInfo(hash));
             }
             catch (FormaterException fe)
             {
@@ -484,12 +485,13 @@ namespace RSACrypt.Crypto
         /// Подписать хэш.
         /// </summary>
         /// <param name="hash">Массив байтов с хэшем.</param>
-        public byte[] SignHash(byte[] hash)
+        /// <param name="digestinfo">Конкатенация ОИД хэша, по умолчанию SHA-1.</param>
+        public byte[] SignHash(byte[] hash, byte[] digestinfo = null)
         {
             try
             {
                 EMSAPKCS1v1_5Formater formater = new EMSAPKCS1v1_5Formater();
-                byte[] emptydata = formater.Encode(hash, DigestInfo.SHA1, keysize);
+                byte[] emptydata = formater.Encode(hash, digestinfo ?? DigestInfo.SHA1, keysize);
                 return rsa.Encrypt(emptydata, rsaparameters.D, rsaparameters.Modulus);
             }
             catch (FormaterException fe)
@@ -510,7 +512,7 @@ namespace RSACrypt.Crypto
             {
                 HashAlgorithm hash = hashobject as HashAlgorithm;
                 byte[] hashdata = hash.ComputeHash(buffer);
-                return VerifyHash(hashdata, signature);
+                return VerifyHash(hashdata, signature, GetDigestInfo(hash));
             }
             catch (FormaterException fe)
             {
@@ -523,13 +525,14 @@ namespace RSACrypt.Crypto
         /// </summary>
         /// <param name="hash">Массив байтов.</param>
         /// <param name="signature">Подпись.</param>
-        public bool VerifyHash(byte[] hash, byte[] signature)
+        /// <param name="digestinfo">Конкатенация ОИД хэша, по умолчанию SHA-1.</param>
+        public bool VerifyHash(byte[] hash, byte[] signature, byte[] digestinfo = null)
         {
             try
             {
                 byte[] decriptedata = rsa.Decrypt(signature, rsaparameters.Exponent, rsaparameters.Modulus);
                 EMSAPKCS1v1_5Formater formater = new EMSAPKCS1v1_5Formater();
-                byte[] enchashdata = formater.Decode(hash, decriptedata, keysize);
+                byte[] enchashdata = formater.Decode(hash, digestinfo ?? DigestInfo.SHA1, decriptedata, keysize);
                 if (hash.Length != enchashdata.Length)
                 {
                     return false;
@@ -547,6 +550,18 @@ namespace RSACrypt.Crypto
             {
                 throw new CryptoException(fe.Message, fe);
             }
+        }
+
+        /// <summary>
+        /// Конкатенация ОИД для хэш объекта.
+        /// </summary>
+        private static byte[] GetDigestInfo(HashAlgorithm hash)
+        {
+            if (hash is SHA256) return DigestInfo.SHA256;
+            if (hash is SHA384) return DigestInfo.SHA384;
+            if (hash is SHA512) return DigestInfo.SHA512;
+            if (hash is MD5) return DigestInfo.MD5;
+            return DigestInfo.SHA1;
         }
     }
 }

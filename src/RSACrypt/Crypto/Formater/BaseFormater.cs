@@ -157,8 +157,10 @@ namespace RSACrypt.Crypto.Formater
         protected virtual byte[] GetRandomBytes()
         {
             byte[] buffer = new byte[hashlength];
-            RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
-            rng.GetBytes(buffer);
+            using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
+            {
+                rng.GetBytes(buffer);
+            }
             return buffer;
         }
         #endregion

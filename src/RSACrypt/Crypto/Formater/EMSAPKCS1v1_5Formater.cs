@@ -1,6 +1,7 @@
 namespace RSACrypt.Crypto.Formater
 {
     using System;
+    using System.Linq;
     using RSACrypt.Common;
     using System.Runtime.InteropServices;
 
@@ -45,9 +46,10 @@ namespace RSACrypt.Crypto.Formater
         /// Декодировать строку битов RSA.
         /// </summary>
         /// <param name="hash">Хэшируемые данные.</param>
+        /// <param name="digestinfo">Ожидаемая конкатенация ОИД.</param>
         /// <param name="signature">Данные для проверки.</param>
         /// <param name="keybitsize">Длина ключа в битах.</param>
-        public byte[] Decode(byte[] hash, byte[] signature, int keybitsize)
+        public byte[] Decode(byte[] hash, byte[] digestinfo, byte[] signature, int keybitsize)
         {
             #region Приводим в соответствие длины рассчитанных данных и данных для проверки.
             if (signature.Length < keybitsize / 8)
@@ -81,7 +83,7 @@ namespace RSACrypt.Crypto.Formater
                 throw new FormaterException("Wrong format of the signature.");
             }
             //Проверить синтаксис структуры РКС.
-            if (signature[pslength] != 0x00)
+            if (pslength == signature.Length || signature[pslength] != 0x00)
             {
                 throw new FormaterException("Wrong format of the signature.");
             }
@@ -89,6 +91,10 @@ namespace RSACrypt.Crypto.Formater
             //Получить ОИД.
             byte[] OID = new byte[signature.Length - pslength - hash.Length];
             Array.Copy(signature, pslength, OID, 0, OID.Length);
+            if (!OID.SequenceEqual(digestinfo))
+            {
+                throw new FormaterException("Wrong format of the signature.");
+            }
 
             //Получить хэш.
             pslength += OID.Length;

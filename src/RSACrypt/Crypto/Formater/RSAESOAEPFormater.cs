@@ -58,23 +58,24 @@ namespace RSACrypt.Crypto.Formater
             }
             //Σ zero length message and Σ zero length parameter string.
             int pslength = emLen - data.Length - 2 * hashlength - 1;
-            if (Padding == null)
+            byte[] padding = Padding;
+            if (padding == null)
             {
-                Padding = new byte[pslength];
-                for (int n = 0; n < Padding.Length; n++)
+                padding = new byte[pslength];
+                for (int n = 0; n < padding.Length; n++)
                 {
-                    Padding[n] = 0;
+                    padding[n] = 0;
                 }
             }
             else
             {
-                if (Padding.Length != pslength)
+                if (padding.Length != pslength)
                 {
                     throw new FormaterException(errordata);
                 }
             }
             byte[] salt = GetHash(Salt);
-            byte[] border = Concatenation(salt, Padding);
+            byte[] border = Concatenation(salt, padding);
             border = Concatenation(border, Constructor);
             byte[] databuffer = Concatenation(border, data);
             byte[] rndbuffer = GetRandomBytes();
@@ -88,8 +89,20 @@ namespace RSACrypt.Crypto.Formater
         /// <summary>
         /// Декодиовать данные.
         /// </summary>
-        public byte[] Decode(byte[] data)
+        /// <param name="data">Декодируемые данные.</param>
+        /// <param name="keybitsize">Битовая длина.</param>
+        public byte[] Decode(byte[] data, int keybitsize)
         {
+            #region Отбрасываем старший нулевой октет блока длины ключа, как в EMEOAEPEncode (keylen - 1).
+            int emlen = keybitsize / 8 - 1;
+            if (data != null && data.Length == emlen + 1 && data[0] == 0)
+            {
+                byte[] emdata = new byte[emlen];
+                Array.Copy(data, 1, emdata, 0, emlen);
+                data = emdata;
+            }
+            #endregion
+
             if (data == null || data.Length < 2 * hashlength + 1)
             {
                 throw new FormaterException(errorencrypt);
@@ -103,6 +116,14 @@ namespace RSACrypt.Crypto.Formater
             byte[] seed = Bitwise(maskeedseed, seedmask);
             byte[] dbmask = MGF(seed, kms);
             byte[] db = Bitwise(maskeeddb, dbmask);
+            byte[] salt = GetHash(Salt);
+            for (int n = 0; n < hashlength; n++)
+            {
+                if (db[n] != salt[n])
+                {
+                    throw new FormaterException(errordata);
+                }
+            }
             int index = hashlength;
             if (Padding == null)
             {
@@ -112,6 +133,11 @@ namespace RSACrypt.Crypto.Formater
                     if (db[index] == 1)
                     {
                         correct = false;
+                        break;
+                    }
+                    //До байта 0x01 допустимы только нули.
+                    if (db[index] != 0)
+                    {
                         break;
                     }
                 }

@@ -70,6 +70,11 @@ namespace RSACrypt.Crypto.Formater
                 }
                 index++;
             }
+            //Нет нулевого разделителя после PS.
+            if (index > message.Length)
+            {
+                throw new FormaterException("Wrong format of the data.");
+            }
             //Данные.
             data = new byte[message.Length - index];
             Array.Copy(message, index, data, 0, data.Length);
@@ -83,17 +88,19 @@ namespace RSACrypt.Crypto.Formater
         {
             byte[] buffer = new byte[length];
             byte[] single = new byte[1];
-            RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
-            rng.GetBytes(buffer);
-            for (int n = 0; n < buffer.Length; n++)
+            using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
             {
-                if (buffer[n] == 0)
+                rng.GetBytes(buffer);
+                for (int n = 0; n < buffer.Length; n++)
                 {
-                    do
+                    if (buffer[n] == 0)
                     {
-                        rng.GetBytes(single);
-                    } while (single[0] == 0);
-                    buffer[n] = single[0];
+                        do
+                        {
+                            rng.GetBytes(single);
+                        } while (single[0] == 0);
+                        buffer[n] = single[0];
+                    }
                 }
             }
             return buffer;

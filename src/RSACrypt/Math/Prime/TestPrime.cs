@@ -33,10 +33,10 @@ namespace RSACrypt.Math.Prime
 		{
 			for (int i = 0; i < primearray.Length; i++)
 			{
-                // Any divisor from the primes below 2000 rejects n.
+                // A divisor from the primes below 2000 rejects n, unless it is n itself.
                 if (n % primearray[i] == 0)
 				{
-                    return false;
+                    return n == primearray[i];
 				}
 			}
 
