@@ -136,7 +136,7 @@ namespace syraVik.DataStream
         {
             System.Collections.Generic.List<string> lst = new System.Collections.Generic.List<string>();
             lst.Add(string.Join(",", "LastTradeTime", "QuotationLot", "TradedQty", "OpenInterest", "Open", "High", "Low", "Close"));
-            lst.Add(string.Join(",", this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture), this.QuotationLot, this.TradedQty, this.OpenInterest, this.Open, this.High, this.Low, this.Close));
+            lst.Add(string.Join(",", this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture), this.QuotationLot, this.TradedQty, this.OpenInterest, this.Open.ToString(_culture), this.High.ToString(_culture), this.Low.ToString(_culture), this.Close.ToString(_culture)));
             return lst.ToArray();
         }
     }
@@ -267,7 +267,7 @@ namespace syraVik.DataStream
         {
             System.Collections.Generic.List<string> lst = new System.Collections.Generic.List<string>();
             lst.Add(string.Join(",", "LastTradeTime", "LastTradePrice", "QuotationLot", "TradedQty", "OpenInterest", "BuyPrice", "BuyQty", "SellPrice", "SellQty"));
-            lst.Add(string.Join(",", this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture), this.LastTradePrice, this.QuotationLot, this.TradedQty, this.OpenInterest, this.BuyPrice, this.BuyQty, this.SellPrice, this.SellQty));
+            lst.Add(string.Join(",", this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture), this.LastTradePrice.ToString(_culture), this.QuotationLot, this.TradedQty, this.OpenInterest, this.BuyPrice.ToString(_culture), this.BuyQty, this.SellPrice.ToString(_culture), this.SellQty));
             return lst.ToArray();
         }
     }
@@ -875,7 +875,7 @@ namespace syraVik.DataStream
             lst.Add(string.Join(",", "InstrumentIdentifier", "Exchange",
                 "LastTradeTime", "TradedQty", "OpenInterest", "Open", "High", "Low", "Close", "BackadjustedInstrumentIdentifier", "TokenNumber"));
             lst.Add(string.Join(",", this.InstrumentIdentifier, this.Exchange, this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture),
-                this.TradedQty, this.OpenInterest, this.Open, this.High, this.Low, this.Close,
+                this.TradedQty, this.OpenInterest, this.Open.ToString(_culture), this.High.ToString(_culture), this.Low.ToString(_culture), this.Close.ToString(_culture),
                 this.BackadjustedInstrumentIdentifier, this.TokenNumber));
             return lst.ToArray();
         }

@@ -144,6 +144,10 @@ namespace syraVik.DataStream
                         buffer = UTF8Encoding.UTF8.GetString(buff, 0, length).Trim();
                         _cursor += length;
                     }
+                    else if (length > 0)
+                    {
+                        _cursor = _dataBytes.Length;
+                    }
                 }
                 else
                 {

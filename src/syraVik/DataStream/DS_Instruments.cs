@@ -407,14 +407,13 @@ namespace syraVik.DataStream
                 "HighPriceRange"
                 }));
 
-            // The doubles are formatted by string.Join using the current culture, not _culture, so
-            // a locale that uses a decimal comma splits these values across columns. Text fields
-            // are not quoted either.
+            // The doubles are formatted with _culture, so a decimal comma cannot split them. Text
+            // fields are not quoted.
             lines.Add(string.Join(",", new Object[] {
                 this.Identifier,
                 this.Name,
                 this.Expiry,
-                this.StrikePrice,
+                this.StrikePrice.ToString(_culture),
                 this.Product,
                 this.PriceQuotationUnit,
                 this.OptionType,
@@ -423,11 +422,11 @@ namespace syraVik.DataStream
                 this.UnderlyingAssetExpiry,
                 this.IndexName,
                 this.TradeSymbol,
-                this.QuotationLot,
+                this.QuotationLot.ToString(_culture),
                 this.Description,
                 this.TokenNumber,
-                this.LowPriceRange,
-                this.HighPriceRange
+                this.LowPriceRange.ToString(_culture),
+                this.HighPriceRange.ToString(_culture)
                 }));
 
             return lines.ToArray();

@@ -24,8 +24,10 @@ namespace syraVik.DataStream
         {
             get
             {
-                // Unlike the other result types, this has no null check, so it throws when Request
-                // was never set, for example when the packet body could not be read.
+                // Request is null when the packet body could not be read.
+                if (this.Request == null)
+                    return string.Empty;
+
                 return this.Request.RefState;
             }
         }

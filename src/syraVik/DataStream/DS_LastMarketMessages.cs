@@ -85,8 +85,10 @@ namespace syraVik.DataStream
         {
             get
             {
-                // This has no null check, so it throws when the body was unreadable or held no
-                // request block.
+                // Request is null when the body was unreadable or held no request block.
+                if (this.Request == null)
+                    return string.Empty;
+
                 return this.Request.RefState;
             }
         }

@@ -256,30 +256,30 @@ namespace syraVik.DataStream
                                                                 "OpenInterestChange"
                                                               }));
             // The times use _culture here rather than the invariant culture, so CSV text can
-            // differ from the wire text. The numbers use the current culture's default formatting.
+            // differ from the wire text. The numbers use _culture too.
             lines.Add(string.Join(",", new object[] { Exchange,
                                                                        InstrumentIdentifier,
                                                                        LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture),
                                                                        ServerTime.ToString("M/d/yyyy h:mm:ss tt", _culture),
-                                                                       AverageTradedPrice,
-                                                                       BuyPrice,
+                                                                       AverageTradedPrice.ToString(_culture),
+                                                                       BuyPrice.ToString(_culture),
                                                                        BuyQty,
-                                                                       Close,
-                                                                       High,
-                                                                       Low,
-                                                                       LastTradePrice,
+                                                                       Close.ToString(_culture),
+                                                                       High.ToString(_culture),
+                                                                       Low.ToString(_culture),
+                                                                       LastTradePrice.ToString(_culture),
                                                                        LastTradeQty,
-                                                                       Open,
+                                                                       Open.ToString(_culture),
                                                                        OpenInterest,
-                                                                       QuotationLot,
-                                                                       SellPrice,
+                                                                       QuotationLot.ToString(_culture),
+                                                                       SellPrice.ToString(_culture),
                                                                        SellQty,
                                                                        TotalQtyTraded,
-                                                                       Value,
+                                                                       Value.ToString(_culture),
                                                                        PreOpen,
                                                                        BackadjustedInstrumentIdentifier,
-                                                                       PriceChange,
-                                                                       PriceChangePercentage,
+                                                                       PriceChange.ToString(_culture),
+                                                                       PriceChangePercentage.ToString(_culture),
                                                                        OpenInterestChange
                                                                      }));
             return lines.ToArray();

@@ -177,8 +177,8 @@ namespace syraVik.DataStream
 
             // The CSV puts Exchange before Token, unlike the wire order, and every double keeps at
             // most two decimals.
-            toReturn.Add(string.Join(",", Exchange, Token, Timestamp.ToString("M/d/yyyy h:mm:ss tt", _culture), IV.ToString(_numFormat), Delta.ToString(_numFormat), Theta.ToString(_numFormat), Vega.ToString(_numFormat), Gamma.ToString(_numFormat), IVVwap.ToString(_numFormat), Vanna.ToString(_numFormat),
-                Charm.ToString(_numFormat), Speed.ToString(_numFormat), Zomma.ToString(_numFormat), Color.ToString(_numFormat), Volga.ToString(_numFormat), Veta.ToString(_numFormat), ThetaGammaRatio.ToString(_numFormat), ThetaVegaRatio.ToString(_numFormat), DTR.ToString(_numFormat)));
+            toReturn.Add(string.Join(",", Exchange, Token, Timestamp.ToString("M/d/yyyy h:mm:ss tt", _culture), IV.ToString(_numFormat, _culture), Delta.ToString(_numFormat, _culture), Theta.ToString(_numFormat, _culture), Vega.ToString(_numFormat, _culture), Gamma.ToString(_numFormat, _culture), IVVwap.ToString(_numFormat, _culture), Vanna.ToString(_numFormat, _culture),
+                Charm.ToString(_numFormat, _culture), Speed.ToString(_numFormat, _culture), Zomma.ToString(_numFormat, _culture), Color.ToString(_numFormat, _culture), Volga.ToString(_numFormat, _culture), Veta.ToString(_numFormat, _culture), ThetaGammaRatio.ToString(_numFormat, _culture), ThetaVegaRatio.ToString(_numFormat, _culture), DTR.ToString(_numFormat, _culture)));
 
             return toReturn.ToArray();
         }

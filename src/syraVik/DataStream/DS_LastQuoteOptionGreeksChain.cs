@@ -262,10 +262,10 @@ namespace syraVik.DataStream
 
             // Integers are written with default formatting, PreOpen is written in lowercase, and
             // the time uses _culture rather than the invariant culture used on the wire.
-            toReturn.Add(string.Join(",", Exchange, InstrumentIdentifier, LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture), AverageTradedPrice.ToString(_numFormat), BuyPrice.ToString(_numFormat), BuyQty,
-                Close.ToString(_numFormat), High.ToString(_numFormat), LastTradePrice.ToString(_numFormat), LastTradeQty, Low.ToString(_numFormat), Open.ToString(_numFormat), OpenInterest, PreOpen.ToString().ToLower(), QuotationLot.ToString(_numFormat), SellPrice.ToString(_numFormat),
-                SellQty, TotalQtyTraded, Value.ToString(_numFormat), PriceChange.ToString(_numFormat), PriceChangePercentage.ToString(_numFormat), OpenInterestChange, IV.ToString(_numFormat), Delta.ToString(_numFormat), Theta.ToString(_numFormat), Vega.ToString(_numFormat), Gamma.ToString(_numFormat), IVVwap.ToString(_numFormat), Vanna.ToString(_numFormat),
-                Charm.ToString(_numFormat), Speed.ToString(_numFormat), Zomma.ToString(_numFormat), Color.ToString(_numFormat), Volga.ToString(_numFormat), Veta.ToString(_numFormat), ThetaGammaRatio.ToString(_numFormat), ThetaVegaRatio.ToString(_numFormat), DTR.ToString(_numFormat)));
+            toReturn.Add(string.Join(",", Exchange, InstrumentIdentifier, LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture), AverageTradedPrice.ToString(_numFormat, _culture), BuyPrice.ToString(_numFormat, _culture), BuyQty,
+                Close.ToString(_numFormat, _culture), High.ToString(_numFormat, _culture), LastTradePrice.ToString(_numFormat, _culture), LastTradeQty, Low.ToString(_numFormat, _culture), Open.ToString(_numFormat, _culture), OpenInterest, PreOpen.ToString().ToLower(), QuotationLot.ToString(_numFormat, _culture), SellPrice.ToString(_numFormat, _culture),
+                SellQty, TotalQtyTraded, Value.ToString(_numFormat, _culture), PriceChange.ToString(_numFormat, _culture), PriceChangePercentage.ToString(_numFormat, _culture), OpenInterestChange, IV.ToString(_numFormat, _culture), Delta.ToString(_numFormat, _culture), Theta.ToString(_numFormat, _culture), Vega.ToString(_numFormat, _culture), Gamma.ToString(_numFormat, _culture), IVVwap.ToString(_numFormat, _culture), Vanna.ToString(_numFormat, _culture),
+                Charm.ToString(_numFormat, _culture), Speed.ToString(_numFormat, _culture), Zomma.ToString(_numFormat, _culture), Color.ToString(_numFormat, _culture), Volga.ToString(_numFormat, _culture), Veta.ToString(_numFormat, _culture), ThetaGammaRatio.ToString(_numFormat, _culture), ThetaVegaRatio.ToString(_numFormat, _culture), DTR.ToString(_numFormat, _culture)));
 
             return toReturn.ToArray();
         }

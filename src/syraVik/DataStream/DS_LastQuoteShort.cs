@@ -158,9 +158,9 @@ namespace syraVik.DataStream
             lines.Add(string.Join(",", new object[] { Exchange,
                                                                        InstrumentIdentifier,
                                                                        LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture),
-                                                                       BuyPrice,
-                                                                       LastTradePrice,
-                                                                       SellPrice
+                                                                       BuyPrice.ToString(_culture),
+                                                                       LastTradePrice.ToString(_culture),
+                                                                       SellPrice.ToString(_culture)
                                                                      }));
             return lines.ToArray();
         }

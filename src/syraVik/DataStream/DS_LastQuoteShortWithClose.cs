@@ -162,10 +162,10 @@ namespace syraVik.DataStream
             lines.Add(string.Join(",", new object[] { Exchange,
                                                                        InstrumentIdentifier,
                                                                        LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture),
-                                                                       BuyPrice,
-                                                                       Close,
-                                                                       LastTradePrice,
-                                                                       SellPrice
+                                                                       BuyPrice.ToString(_culture),
+                                                                       Close.ToString(_culture),
+                                                                       LastTradePrice.ToString(_culture),
+                                                                       SellPrice.ToString(_culture)
                                                                      }));
             return lines.ToArray();
         }

@@ -159,11 +159,11 @@ namespace syraVik.DataStream
             List<string> lines = new List<string>();
             lines.Add(string.Join(",", new[] { "Exchange", "Token", "Timestamp", "IV", "Delta", "Theta", "Vega", "Gamma", "IVVwap", "Vanna", "Charm", "Speed", "Zomma", "Color", "Volga", "Veta", "ThetaGammaRatio", "ThetaVegaRatio", "DTR" }));               //title
             // Exchange is written first here even though Token leads on the wire. Numbers are
-            // rounded by _numFormat under the current culture.
+            // rounded by _numFormat under _culture.
             lines.Add(string.Join(",", new string[] { Exchange, Token, Timestamp.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture),
-                IV.ToString(_numFormat), Delta.ToString(_numFormat), Theta.ToString(_numFormat), Vega.ToString(_numFormat), Gamma.ToString(_numFormat), IVVwap.ToString(_numFormat), Vanna.ToString(_numFormat),
-                Charm.ToString(_numFormat), Speed.ToString(_numFormat), Zomma.ToString(_numFormat), Color.ToString(_numFormat), Volga.ToString(_numFormat), Veta.ToString(_numFormat),
-                ThetaGammaRatio.ToString(_numFormat), ThetaVegaRatio.ToString(_numFormat), DTR.ToString(_numFormat) }));    //data
+                IV.ToString(_numFormat, _culture), Delta.ToString(_numFormat, _culture), Theta.ToString(_numFormat, _culture), Vega.ToString(_numFormat, _culture), Gamma.ToString(_numFormat, _culture), IVVwap.ToString(_numFormat, _culture), Vanna.ToString(_numFormat, _culture),
+                Charm.ToString(_numFormat, _culture), Speed.ToString(_numFormat, _culture), Zomma.ToString(_numFormat, _culture), Color.ToString(_numFormat, _culture), Volga.ToString(_numFormat, _culture), Veta.ToString(_numFormat, _culture),
+                ThetaGammaRatio.ToString(_numFormat, _culture), ThetaVegaRatio.ToString(_numFormat, _culture), DTR.ToString(_numFormat, _culture) }));    //data
 
             return lines.ToArray();
         }

@@ -150,9 +150,9 @@ namespace syraVik.DataStream
             List<string> lines = new List<string>();
             // The header order matches the data line below, field for field.
             lines.Add(String.Join(",", new[] { "Exchange", "InstrumentIdentifier", "LastTradeTime", "ServerTime", "AverageTradedPrice", "BuyPrice", "BuyQty", "Close", "High", "Low", "LastTradePrice", "LastTradeQty", "Open", "OpenInterest", "QuotationLot", "SellPrice", "SellQty", "TotalQtyTraded", "Value", "PreOpen", "BackadjustedInstrumentIdentifier", "PriceChange", "PriceChangePercentage", "OpenInterestChange" }));               //title
-            // Doubles and bools are formatted with the current culture here, unlike the dates, so
-            // a comma decimal separator would split a value into two columns.
-            lines.Add(String.Join(",", new object[] { Exchange, InstrumentIdentifier, LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture), ServerTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture), AverageTradedPrice, BuyPrice, BuyQty, Close, High, Low, LastTradePrice, LastTradeQty, Open, OpenInterest, QuotationLot, SellPrice, SellQty, TotalQtyTraded, Value, PreOpen, BackadjustedInstrumentIdentifier, PriceChange, PriceChangePercentage, OpenInterestChange }));    //data
+            // Doubles are formatted with _culture, so a decimal comma cannot split a value into two
+            // columns.
+            lines.Add(String.Join(",", new object[] { Exchange, InstrumentIdentifier, LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture), ServerTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture), AverageTradedPrice.ToString(_culture), BuyPrice.ToString(_culture), BuyQty, Close.ToString(_culture), High.ToString(_culture), Low.ToString(_culture), LastTradePrice.ToString(_culture), LastTradeQty, Open.ToString(_culture), OpenInterest, QuotationLot.ToString(_culture), SellPrice.ToString(_culture), SellQty, TotalQtyTraded, Value.ToString(_culture), PreOpen, BackadjustedInstrumentIdentifier, PriceChange.ToString(_culture), PriceChangePercentage.ToString(_culture), OpenInterestChange }));    //data
 
             return lines.ToArray();
         }

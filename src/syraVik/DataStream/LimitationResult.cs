@@ -225,8 +225,8 @@ namespace syraVik.DataStream
             // string.Join writes null as an empty string. For example, with no HistoryLimitation
             // the row still has 33 fields.
             result.Add(string.Join(",",
-                                GeneralParams?.AllowedBandwidthPerHour,
-                                GeneralParams?.AllowedBandwidthPerMonth,
+                                GeneralParams?.AllowedBandwidthPerHour.ToString(_culture),
+                                GeneralParams?.AllowedBandwidthPerMonth.ToString(_culture),
                                 GeneralParams?.AllowedCallsPerHour,
                                 GeneralParams?.AllowedCallsPerMonth,
                                 GeneralParams?.Enabled,
@@ -346,8 +346,8 @@ namespace syraVik.DataStream
             // The CSV order differs from the wire order: BandwidthPerMonth comes second here but
             // fourth in the packet.
             result.Add(string.Join(",",
-                                AllowedBandwidthPerHour,
-                                AllowedBandwidthPerMonth,
+                                AllowedBandwidthPerHour.ToString(_culture),
+                                AllowedBandwidthPerMonth.ToString(_culture),
                                 AllowedCallsPerHour,
                                 AllowedCallsPerMonth,
                                 Enabled,

@@ -26,7 +26,7 @@ namespace syraVikCOMClient.Result {
 			var lines = new List<string> ();
 			lines.Add (String.Join (",", new string[]{"LastTradeTime", "QuotationLot","TradedQty","OpenInterest","Open","High","Low","Close"}));
 			// LastTradeTime is an int, so it is turned back into a date before it is formatted.
-			lines.Add (String.Join (",", new object[]{Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), QuotationLot, TradedQty,OpenInterest,Open,High,Low,Close}));
+			lines.Add (String.Join (",", new object[]{Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), QuotationLot, TradedQty,OpenInterest,Open.ToString(_culture),High.ToString(_culture),Low.ToString(_culture),Close.ToString(_culture)}));
 			return lines.ToArray ();
 		}
 	}

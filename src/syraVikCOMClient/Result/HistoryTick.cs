@@ -31,7 +31,7 @@ namespace syraVikCOMClient.Result {
 			var lines = new List<string> ();
 			lines.Add (String.Join (",", new string[]{"LastTradeTime", "LastTradePrice","QuotationLot","TradedQty","OpenInterest","BuyPrice","BuyQty","SellPrice","SellQty"}));
 			// Column order must match the header above; the int time is formatted as a date.
-			lines.Add (String.Join (",", new object[]{Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), LastTradePrice, QuotationLot, TradedQty,OpenInterest,BuyPrice,BuyQty,SellPrice,SellQty}));
+			lines.Add (String.Join (",", new object[]{Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), LastTradePrice.ToString(_culture), QuotationLot, TradedQty,OpenInterest,BuyPrice.ToString(_culture),BuyQty,SellPrice.ToString(_culture),SellQty}));
 			return lines.ToArray ();
 		}
 	}

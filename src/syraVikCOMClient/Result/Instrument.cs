@@ -25,7 +25,7 @@ namespace syraVikCOMClient.Result {
 			var lines = new List<string> ();
 			lines.Add (String.Join (",", new string[]{"Identifier", "Name","Expiry","StrikePrice","Product","PriceQuotationUnit","OptionType", "ProductMonth", "UnderlyingAsset","UnderlyingAssetExpiry","IndexName"}));
 			// Values are joined unquoted, so a comma inside a field would shift the columns.
-			lines.Add (String.Join (",", new object[]{Identifier, Name,Expiry,StrikePrice,Product,PriceQuotationUnit,OptionType, ProductMonth, UnderlyingAsset,UnderlyingAssetExpiry,IndexName}));
+			lines.Add (String.Join (",", new object[]{Identifier, Name,Expiry,StrikePrice.ToString(_culture),Product,PriceQuotationUnit,OptionType, ProductMonth, UnderlyingAsset,UnderlyingAssetExpiry,IndexName}));
 			return lines.ToArray ();
 		}
 	}

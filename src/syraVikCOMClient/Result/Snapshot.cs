@@ -29,8 +29,8 @@ namespace syraVikCOMClient.Result {
 			// Column order follows the header, not declaration order.
 			lines.Add (String.Join (",", new object[]{Exchange, InstrumentIdentifier,
 				Periodicity,Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), TradedQty,
-				OpenInterest, Open,High,Low,
-				Close, Period}));
+				OpenInterest, Open.ToString(_culture),High.ToString(_culture),Low.ToString(_culture),
+				Close.ToString(_culture), Period}));
 			return lines.ToArray ();
 		}
 	}

@@ -28,8 +28,8 @@ namespace syraVikCOMClient.Result {
 				"Close","BackadjustedInstrumentIdentifier"}));
 			lines.Add (String.Join (",", new object[]{InstrumentIdentifier, Exchange,
 				Helpers.UNIX.FromUnixTime (LastTradeTime).ToString ("M/d/yyyy h:mm:ss tt", this._culture), TradedQty,
-				OpenInterest, Open,High,Low,
-				Close, BackadjustedInstrumentIdentifier}));
+				OpenInterest, Open.ToString(_culture),High.ToString(_culture),Low.ToString(_culture),
+				Close.ToString(_culture), BackadjustedInstrumentIdentifier}));
 			return lines.ToArray ();
 		}
 	}
