@@ -75,6 +75,26 @@ namespace syraVikCOMClient.Tests
     
 
         [Fact]
+        public void ConnectingAgainEndsTheOldConnection()
+        {
+            var callbacks = new Recorder();
+            var server = ServerFixture.StartServer(ServerFixture.FreePort());
+            var client = Connect(callbacks, server);
+            client.SubscribeRealtime("NSE", "XYZ");
+            callbacks.Wait("OnRealtimeResult");
+
+            client.Connect(callbacks, "127.0.0.1", server.Port, false);
+            callbacks.Wait("OnConnectComple", count: 2, timeout: 120000);
+            Thread.Sleep(300);
+            var count = callbacks.Calls("OnRealtimeResult").Count;
+            Thread.Sleep(1000);
+
+            Assert.Equal(count, callbacks.Calls("OnRealtimeResult").Count);
+            client.Disconnect();
+            server.Stop();
+        }
+
+        [Fact]
         public void ServerThatForbidsVirtualMachinesStopsAClientRunningInOne()
         {
             var callbacks = new Recorder();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using syraVik.DataStream;
 using syraVikCOMClient.Helpers;
@@ -75,12 +76,23 @@ namespace syraVikCOMClient.Tests
             _client.GetHistory(0, "NSE", "ABC", 1, from, to, "closed");
             _client.GetHistory(0, "NSE", "ABC", 1, from, 0, "open end");
             _client.GetHistory(0, "NSE", "ABC", 1, 0, to, "open start");
+            _client.GetHistory(0, "NSE", "ABC", 1, 0, 0, "no range");
 
             Func<string, double[]> prices = id => _callbacks.Wait("OnHistoryTickResult", x => x.Arg<string>(4) == id)
                 .Arg<HistoryTick[]>(2).Select(x => x.LastTradePrice).ToArray();
             Assert.Equal(new[] { 105.0, 104 }, prices("closed"));
             Assert.Equal(new[] { 105.0, 104, 108 }, prices("open end"));
             Assert.Equal(new[] { 100.0, 102, 103, 105, 104 }, prices("open start"));
+            Assert.Equal(new[] { 100.0, 102, 103, 105, 104, 108 }, prices("no range"));
+        }
+
+        [Fact]
+        public void EachCallbackArrayTakesItsLengthFromTheCountAfterIt()
+        {
+            var arrays = typeof(ICallbackService).GetMethods().SelectMany(x => x.GetParameters()).Where(x => x.ParameterType.IsArray).ToList();
+
+            Assert.All(arrays, x => Assert.Equal(x.Position + 1, ((MarshalAsAttribute)x.GetCustomAttributes(typeof(MarshalAsAttribute), false).Single()).SizeParamIndex));
+            Assert.All(arrays, x => Assert.Equal(typeof(int), ((System.Reflection.MethodInfo)x.Member).GetParameters()[x.Position + 1].ParameterType));
         }
 
         [Fact]

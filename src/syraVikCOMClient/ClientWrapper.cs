@@ -82,12 +82,14 @@ namespace syraVikCOMClient
         #region Public Methods
         #region Connection
         /// <summary>
-        /// Creates a new Client every time it is called. All event handlers are attached before
+        /// Creates a new Client every time it is called, after disconnecting the one before so that
+        /// it neither stays connected nor fires callbacks. All event handlers are attached before
         /// ConnectAsync so that BeginConnect, ConnectFailed and early results are not missed. The
         /// callback object must be set first, because every handler calls it.
         /// </summary>
         public void Connect(ICallbackService callbackObject, string host, int port, bool logEnabled)
         {
+            Disconnect();
             // Must be assigned before any handler can fire. The handlers call _callbackObject
             // without a null check.
             _callbackObject = callbackObject;
@@ -410,8 +412,8 @@ namespace syraVikCOMClient
         /// <summary>
         /// Timestamps are unix time, and 0 or a negative value means "not given". If both are over
         /// 0 the range is closed. If only from is over 0 the end is left open. Otherwise from
-        /// becomes DateTime.MinValue and to is converted even when it is 0. Example: from 0 and to
-        /// 1700000000 sends MinValue to FromUnixTime(1700000000).
+        /// becomes DateTime.MinValue and to is converted only when it is over 0. Example: from 0
+        /// and to 1700000000 sends MinValue to FromUnixTime(1700000000).
         /// </summary>
         public void GetHistory(int periodicity, string exchange, string instrumentIdentifier, int period, int dateTimeFrom, int dateTimeTo)
         {
@@ -420,7 +422,7 @@ namespace syraVikCOMClient
             else if (dateTimeFrom > 0)
                 _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, UNIX.FromUnixTime(dateTimeFrom), default(DateTime?));
             else
-                _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, DateTime.MinValue,  UNIX.FromUnixTime(dateTimeTo));
+                _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, DateTime.MinValue, dateTimeTo > 0 ? UNIX.FromUnixTime(dateTimeTo) : default(DateTime?));
         }
         /// <summary>
         /// Same date rules as the overload above, plus the requestId passed through to the client.
@@ -432,7 +434,7 @@ namespace syraVikCOMClient
             else if (dateTimeFrom > 0)
                 _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, UNIX.FromUnixTime(dateTimeFrom), default(DateTime?), requestId);
             else
-                _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, DateTime.MinValue, UNIX.FromUnixTime(dateTimeTo), requestId);
+                _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, DateTime.MinValue, dateTimeTo > 0 ? UNIX.FromUnixTime(dateTimeTo) : default(DateTime?), requestId);
         }
 
         /// <summary>
@@ -478,7 +480,7 @@ namespace syraVikCOMClient
             else if (dateTimeFrom> 0)
                 _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, UNIX.FromUnixTime(dateTimeFrom), default(DateTime?), null, isShortIdentifier);
             else
-                _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, DateTime.MinValue, UNIX.FromUnixTime(dateTimeTo), null, isShortIdentifier);
+                _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, DateTime.MinValue, dateTimeTo > 0 ? UNIX.FromUnixTime(dateTimeTo) : default(DateTime?), null, isShortIdentifier);
         }
         
         public void GetHistory(int periodicity, string exchange, string instrumentIdentifier, int period, int dateTimeFrom, int dateTimeTo, string requestId, bool isShortIdentifier)
@@ -488,7 +490,7 @@ namespace syraVikCOMClient
             else if(dateTimeFrom > 0)
                 _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, UNIX.FromUnixTime(dateTimeFrom), default(DateTime?), requestId, isShortIdentifier);
             else
-                _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, DateTime.MinValue, UNIX.FromUnixTime(dateTimeTo), requestId, isShortIdentifier);
+                _client.GetHistory(exchange, instrumentIdentifier, (syraVik.DataStream.HistoryType)periodicity, period, 0, DateTime.MinValue, dateTimeTo > 0 ? UNIX.FromUnixTime(dateTimeTo) : default(DateTime?), requestId, isShortIdentifier);
         }
         
         #endregion
@@ -861,7 +863,7 @@ namespace syraVikCOMClient
 
         #region Private Methods
         /// <summary>
-        /// Sends every recorded realtime, greeks and snapshot subscription again. It is called
+        /// Sends every recorded subscription again. It is called
         /// after a successful authentication. The exchange key and stored values are replayed
         /// exactly as first recorded.
         /// </summary>
@@ -884,6 +886,21 @@ namespace syraVikCOMClient
                 // Snapshots are replayed with their stored period, so period-1 and other periods
                 // both come back.
                 _client.SubscribeSnapshot(key, itm.Item1, itm.Item2, itm.Item3);
+            });
+
+            _optionChainSubscriptions.ForAll((key, itm) =>
+            {
+                _client.SubscribeRealtimeOptionChain(key, itm.Item1, itm.Item2, itm.Item3, itm.Item4, itm.Item5);
+            });
+
+            _optionChainGreeksSubscriptions.ForAll((key, itm) =>
+            {
+                _client.SubscribeRealtimeOptionChainGreeks(key, itm.Item1, itm.Item2, itm.Item3, itm.Item4, itm.Item5);
+            });
+
+            _realtimeGainersLosersSubscriptions.ForAll((key, itm) =>
+            {
+                _client.SubscribeRealtimeGainersLosers(key, itm);
             });
         }
 

@@ -88,10 +88,11 @@ namespace syraVikClient.Helpers
                     else
                     {
                         // After more than 30 idle polls of about 5 ms each (roughly 150 ms) the
-                        // thread exits; the check is under the lock so no line can be added after
-                        // the last look.
+                        // thread exits; the check and the clearing of _checker are under the lock,
+                        // so a line added after the last look starts a new writer.
                         if (index > 30)
                         {
+                            _checker = null;
                             break;
                         }
                     }
@@ -108,10 +109,6 @@ namespace syraVikClient.Helpers
                     index++;
                 }
             }
-
-            // Clearing this outside the lock leaves a short gap in which Append sees the old
-            // thread and starts no new one, so a line added then waits for the next Append.
-            _checker = null;
         }
 
         private static void WriteMessage(List<string> value)
