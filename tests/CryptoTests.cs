@@ -145,12 +145,12 @@ namespace syraVikCOMClient.Tests
         }
 
         [Fact]
-        public void PrimesBelowTheTrialDivisionBoundAreFound()
+        public async Task PrimesBelowTheTrialDivisionBoundAreFound()
         {
             var search = Task.Run(() => new PrimeNumberGenerator().GetPrime(9, 5));
 
-            Assert.True(search.Wait(10000));
-            var prime = int.Parse(search.Result.ToString());
+            Assert.Same(search, await Task.WhenAny(search, Task.Delay(10000)));
+            var prime = int.Parse((await search).ToString());
             Assert.InRange(prime, 256, 511);
             Assert.DoesNotContain(Enumerable.Range(2, prime - 2), x => prime % x == 0);
         }
