@@ -17,7 +17,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 17;
+                return (byte)Factory.MsgID.HistoryOHLCResult;
             }
         }
 
@@ -75,7 +75,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 18;
+                return (byte)Factory.MsgID.HistoryOHLCResultItem;
             }
         }
         public override string RefState
@@ -148,7 +148,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 19;
+                return (byte)Factory.MsgID.HistoryTickResult;
             }
         }
 
@@ -205,7 +205,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 20;
+                return (byte)Factory.MsgID.HistoryTickResultItem;
             }
         }
         public override string RefState
@@ -282,7 +282,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 42;
+                return (byte)Factory.MsgID.SnapshotRequest;
             }
         }
 
@@ -397,7 +397,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 43;
+                return (byte)Factory.MsgID.SnapshotResult;
             }
         }
         internal DS_StringType RequestRef { get; set; }
@@ -459,7 +459,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 89;
+                return (byte)Factory.MsgID.ExchangeSnapshotRequest;
             }
         }
         public override string RefState
@@ -540,7 +540,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 90;
+                return (byte)Factory.MsgID.ExchangeSnapshotResult;
             }
         }
         public override string RefState
@@ -593,7 +593,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 103;
+                return (byte)Factory.MsgID.ExchangeSnapshotAfterMarketRequest;
             }
         }
         public override string RefState
@@ -670,7 +670,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 104;
+                return (byte)Factory.MsgID.ExchangeSnapshotAfterMarketResult;
             }
         }
         public override string RefState
@@ -723,7 +723,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 91;
+                return (byte)Factory.MsgID.ExchangeSnapshotItem;
             }
         }
         public override string RefState
@@ -787,7 +787,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 44;
+                return (byte)Factory.MsgID.SnapshotResultItem;
             }
         }
         public override string RefState
@@ -888,7 +888,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 14;
+                return (byte)Factory.MsgID.ExchangesRequest;
             }
         }
         public override string RefState
@@ -917,7 +917,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 9;
+                return (byte)Factory.MsgID.ExchangesResult;
             }
         }
         public override string RefState
@@ -969,7 +969,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 21;
+                return (byte)Factory.MsgID.LastExchangeMessagesRequest;
             }
         }
 

@@ -15,7 +15,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)36; }
+            get { return (byte)Factory.MsgID.ExpiryDatesRequest; }
         }
 
         public override string RefState
@@ -90,7 +90,7 @@ namespace syraVik.DataStream
         /// </summary>
         public override byte MsgID
         {
-            get { return (byte)37; }
+            get { return (byte)Factory.MsgID.ExpiryDatesResult; }
         }
 
         public override string RefState

@@ -12,7 +12,7 @@ namespace syraVik.DataStream
     [System.Runtime.InteropServices.ComVisible(false)]
     public class DS_HistoryRequest : QueryBase
     {
-        public override byte MsgID { get { return 16; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.HistoryRequest; } }
         /// <summary>
         /// The key includes the internal limits as well, so requests that differ only in
         /// LimitationHistoryFrom or OnlyAfterMarket are kept apart. Delay is left out of the key.

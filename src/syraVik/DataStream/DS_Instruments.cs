@@ -16,7 +16,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)10; }
+            get { return (byte)Factory.MsgID.InstrumentsRequest; }
         }
 
         public override string RefState
@@ -132,7 +132,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return (byte)11; }
+            get { return (byte)Factory.MsgID.InstrumentsResult; }
         }
 
         public override string RefState
@@ -217,7 +217,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return (byte)12; }
+            get { return (byte)Factory.MsgID.InstrumentsResultItem; }
         }
 
         public override string RefState

@@ -15,7 +15,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)76; }
+            get { return (byte)Factory.MsgID.InstrumentsOnSearchRequest; }
         }
 
         public override string RefState
@@ -134,7 +134,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return (byte)77; }
+            get { return (byte)Factory.MsgID.InstrumentsOnSearchResult; }
         }
 
         public override string RefState

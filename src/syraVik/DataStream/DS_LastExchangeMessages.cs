@@ -17,7 +17,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)22; }
+            get { return (byte)Factory.MsgID.LastExchangeMessagesResult; }
         }
 
         public override string RefState
@@ -106,7 +106,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return (byte)23; }
+            get { return (byte)Factory.MsgID.LastExchangeMessagesResultItem; }
         }
 
         public override string RefState

@@ -16,7 +16,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)24; }
+            get { return (byte)Factory.MsgID.LastMarketMessagesRequest; }
         }
 
         public override string RefState
@@ -78,7 +78,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return (byte)25; }
+            get { return (byte)Factory.MsgID.LastMarketMessagesResult; }
         }
 
         public override string RefState
@@ -164,7 +164,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return (byte)26; }
+            get { return (byte)Factory.MsgID.LastMarketMessagesResultItem; }
         }
 
         public override string RefState

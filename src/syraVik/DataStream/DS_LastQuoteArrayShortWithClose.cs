@@ -17,7 +17,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return 0x57; }
+            get { return (byte)Factory.MsgID.LastQuoteArrayShortWithCloseRequest; }
         }
 
         public override string RefState
@@ -107,7 +107,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return 0x58; }
+            get { return (byte)Factory.MsgID.LastQuoteArrayShortWithCloseResult; }
         }
 
         public override string RefState

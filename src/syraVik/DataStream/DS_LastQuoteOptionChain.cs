@@ -16,7 +16,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return 0x5C; }
+            get { return (byte)Factory.MsgID.LastQuoteOptionChainRequest; }
         }
 
         public override string RefState
@@ -84,7 +84,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return 0x5D; }
+            get { return (byte)Factory.MsgID.LastQuoteOptionChainResult; }
         }
 
         public DS_LastQuoteOptionChainResult()

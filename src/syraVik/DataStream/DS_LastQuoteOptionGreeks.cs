@@ -16,7 +16,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return 0x5F; }
+            get { return (byte)Factory.MsgID.LastQuoteOptionGreeksRequest; }
         }
 
         public override string RefState
@@ -71,7 +71,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return 0x60; }
+            get { return (byte)Factory.MsgID.LastQuoteOptionGreeksResult; }
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return 0x61; }
+            get { return (byte)Factory.MsgID.LastQuoteArrayOptionGreeksRequest; }
         }
 
         public override string RefState
@@ -280,7 +280,7 @@ namespace syraVik.DataStream
         /// </summary>
         public override byte MsgID
         {
-            get { return 0x62; }
+            get { return (byte)Factory.MsgID.LastQuoteArrayOptionGreeksResult; }
         }
 
         public DS_StringType RequestRef { get; set; }

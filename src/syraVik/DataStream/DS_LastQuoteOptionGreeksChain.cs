@@ -16,7 +16,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return 0x65; }
+            get { return (byte)Factory.MsgID.OptionGreeksChainWithQuoteRequest; }
         }
 
         public override string RefState
@@ -90,7 +90,7 @@ namespace syraVik.DataStream
         public override byte MsgID
         {
             // This one chain entry is also decoded standalone from inner blocks of the 0x66 reply.
-            get { return 0x1C; }
+            get { return (byte)Factory.MsgID.LastQuoteResult; }
         }
 
         public override string RefState
@@ -276,7 +276,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return 0x66; }
+            get { return (byte)Factory.MsgID.OptionGreeksChainWithQuoteResult; }
         }
 
         public DS_StringType RequestRef { get; set; }

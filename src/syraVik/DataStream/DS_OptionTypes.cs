@@ -15,7 +15,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)34; }
+            get { return (byte)Factory.MsgID.OptionTypesRequest; }
         }
 
         public override string RefState
@@ -98,7 +98,7 @@ namespace syraVik.DataStream
         /// </summary>
         public override byte MsgID
         {
-            get { return (byte)35; }
+            get { return (byte)Factory.MsgID.OptionTypesResult; }
         }
 
         public override string RefState

@@ -13,7 +13,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)38; }
+            get { return (byte)Factory.MsgID.ProductsRequest; }
         }
 
         public override string RefState

@@ -11,7 +11,7 @@ namespace syraVik.DataStream
     [System.Runtime.InteropServices.ComVisible(false)]
     public class DS_RealtimeGainersLosersSubscriptionRequest : QueryBase
     {
-        public override byte MsgID { get { return 111; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.RealtimeGainersLosersSubscriptionRequest; } }
         public override string RefState
         {
             get
@@ -62,7 +62,7 @@ namespace syraVik.DataStream
     [System.Runtime.InteropServices.ComVisible(false)]
     public class DS_RealtimeGainersLosersResult : DS_LastQuoteArrayBase
     {
-        public override byte MsgID { get { return 112; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.RealtimeGainersLosersResult; } }
         public DS_RealtimeGainersLosersSubscriptionRequest Request;
 
         public DS_RealtimeGainersLosersResult() { }

@@ -11,7 +11,7 @@ namespace syraVik.DataStream
     [System.Runtime.InteropServices.ComVisible(false)]
     public class DS_RealtimeGreeksSubscriptionRequest : QueryBase
     {
-        public override byte MsgID { get { return 105; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.RealtimeGreeksSubscriptionRequest; } }
         /// <summary>
         /// The result class builds this same key, so the two must stay identical.
         /// </summary>
@@ -55,7 +55,7 @@ namespace syraVik.DataStream
         /// becomes "0.46" and 1.5 becomes "1.5".
         /// </summary>
         const string _numFormat = "0.##";
-        public override byte MsgID { get { return 106; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.RealtimeGreeksResult; } }
         public override string RefState { get { return ("REALTIMEGREEKSSUBSCRIPTION:" + Exchange + Token).ToUpper(); } }
 
         public string Exchange { get; set; }

@@ -11,7 +11,7 @@ namespace syraVik.DataStream
     [System.Runtime.InteropServices.ComVisible(false)]
     public class DS_RealtimeOptionChainSubscriptionRequest : QueryBase
     {
-        public override byte MsgID { get { return 107; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.RealtimeOptionChainSubscriptionRequest; } }
         public override string RefState
         {
             get
@@ -86,7 +86,7 @@ namespace syraVik.DataStream
     [System.Runtime.InteropServices.ComVisible(false)]
     public class DS_RealtimeOptionChainResult : DS_LastQuoteArrayBase
     {
-        public override byte MsgID { get { return 108; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.RealtimeOptionChainResult; } }
         public DS_RealtimeOptionChainSubscriptionRequest Request;
 
         public DS_RealtimeOptionChainResult() { }

@@ -11,7 +11,7 @@ namespace syraVik.DataStream
     [System.Runtime.InteropServices.ComVisible(false)]
     public class DS_RealtimeOptionChainGreeksSubscriptionRequest : QueryBase
     {
-        public override byte MsgID { get { return 113; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.RealtimeOptionChainGreeksSubscriptionRequest; } }
         public override string RefState
         {
             get
@@ -86,7 +86,7 @@ namespace syraVik.DataStream
     [System.Runtime.InteropServices.ComVisible(false)]
     public class DS_RealtimeOptionChainGreeksResult : DS_ArrayBase<DS_OptionGreeksChainWithQuoteResult>
     {
-        public override byte MsgID { get { return 114; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.RealtimeOptionChainGreeksResult; } }
         public DS_RealtimeOptionChainGreeksSubscriptionRequest Request;
 
         public DS_RealtimeOptionChainGreeksResult() { }

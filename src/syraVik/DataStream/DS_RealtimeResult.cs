@@ -14,7 +14,7 @@ namespace syraVik.DataStream
     [ComVisible(false)]
     public class DS_RealtimeResult : QueryBase
     {
-        public override byte MsgID { get { return 15; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.RealtimeResult; } }
         /// <summary>
         /// Subscription key, upper-cased whole, so "nse" + "abc" and "NSE" + "ABC" give the same
         /// key.

@@ -14,7 +14,7 @@ namespace syraVik.DataStream
     [ComVisible(false)]
     public class DS_SnapshotSubscriptionRequest : QueryBase
     {
-        public override byte MsgID { get { return 74; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.SnapshotSubscriptionRequest; } }
         /// <summary>
         /// The key includes Periodicity but not Period, so two requests that differ only in Period
         /// share a key.
@@ -89,7 +89,7 @@ namespace syraVik.DataStream
     [ComVisible(false)]
     public class DS_RealtimeSnapshotResult : QueryBase
     {
-        public override byte MsgID { get { return 75; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.RealtimeSnapshotResult; } }
         public override string RefState { get { return ("SNAPSHOTSUBSCRIPTION:" + Exchange + InstrumentIdentifier + Periodicity.ToString()).ToUpper(); } }
 
         string _instrumentIdentifier;

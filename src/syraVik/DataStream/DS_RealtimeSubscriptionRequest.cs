@@ -16,7 +16,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 8;
+                return (byte)Factory.MsgID.RealtimeSubscriptionRequest;
             }
         }
         public override string RefState

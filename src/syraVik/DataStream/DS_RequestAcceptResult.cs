@@ -17,7 +17,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 6;
+                return (byte)Factory.MsgID.RequestAcceptResult;
             }
         }
         public override string RefState

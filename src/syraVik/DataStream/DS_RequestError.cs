@@ -18,7 +18,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 13;
+                return (byte)Factory.MsgID.RequestError;
             }
         }
         public override string RefState

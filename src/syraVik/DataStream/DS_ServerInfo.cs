@@ -14,7 +14,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return 0x48; }
+            get { return (byte)Factory.MsgID.ServerInfoRequest; }
         }
 
         public override string RefState
@@ -55,7 +55,7 @@ namespace syraVik.DataStream
 
         public override byte MsgID
         {
-            get { return 0x49; }
+            get { return (byte)Factory.MsgID.ServerInfoResult; }
         }
 
         public override string RefState

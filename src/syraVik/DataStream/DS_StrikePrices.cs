@@ -16,7 +16,7 @@ namespace syraVik.DataStream
     {
         public override byte MsgID
         {
-            get { return (byte)32; }
+            get { return (byte)Factory.MsgID.StrikePricesRequest; }
         }
 
         public override string RefState
@@ -107,7 +107,7 @@ namespace syraVik.DataStream
         /// </summary>
         public override byte MsgID
         {
-            get { return (byte)33; }
+            get { return (byte)Factory.MsgID.StrikePricesResult; }
         }
 
         public override string RefState

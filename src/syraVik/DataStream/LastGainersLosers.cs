@@ -8,7 +8,7 @@ namespace syraVik.DataStream
     [ComVisible(false)]
     public class DS_LastGainersLosersRequest : QueryBase
     {
-        public override byte MsgID { get { return 109; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.LastGainersLosersRequest; } }
         public override string RefState
         {
             // The cache key joins Exchange, Count and Delay, then upper-cases it. For example,
@@ -56,7 +56,7 @@ namespace syraVik.DataStream
     [ComVisible(false)]
     public class DS_LastGainersLosersResult : DS_LastQuoteArrayBase 
     {
-        public override byte MsgID { get { return 110; } }
+        public override byte MsgID { get { return (byte)Factory.MsgID.LastGainersLosersResult; } }
         public DS_LastGainersLosersRequest Request;
 
         public DS_LastGainersLosersResult() : base() { }

@@ -19,7 +19,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 59;
+                return (byte)Factory.MsgID.LimitationResult;
             }
         }
         public override string RefState
@@ -274,7 +274,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 60;
+                return (byte)Factory.MsgID.GeneralLimitationParamsResult;
             }
         }
         public override string RefState
@@ -368,7 +368,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 61;
+                return (byte)Factory.MsgID.ExchangePermissionsParamsResult;
             }
         }
         public override string RefState
@@ -461,7 +461,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 62;
+                return (byte)Factory.MsgID.FunctionPermissionsParamsResult;
             }
         }
         public override string RefState
@@ -524,7 +524,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 63;
+                return (byte)Factory.MsgID.HistoryLimitationParamsResult;
             }
         }
         public override string RefState
@@ -705,7 +705,7 @@ namespace syraVik.DataStream
         {
             get
             {
-                return 94;
+                return (byte)Factory.MsgID.SnapshotLimitationParamsResult;
             }
         }
         public override string RefState
