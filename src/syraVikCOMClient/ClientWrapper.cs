@@ -1638,16 +1638,16 @@ namespace syraVikCOMClient
         }
 
         /// <summary>
-        /// Only ServerID is carried over. The local name limitInfo holds a ServerInfo.
+        /// Only ServerID is carried over.
         /// </summary>
         void _client_ServerInfoResult(object sender, syraVik.DataStream.DS_ServerInfoResult value)
         {
-            var limitInfo = new ServerInfo
+            var serverInfo = new ServerInfo
             {
                 ServerID = value.ServerID
             };
 
-            _callbackObject.OnServerInfoResult(value.RefState, limitInfo);
+            _callbackObject.OnServerInfoResult(value.RefState, serverInfo);
         }
 
         void LastQuoteOptionGreeksResult(object sender, syraVik.DataStream.DS_LastQuoteOptionGreeksResult value)

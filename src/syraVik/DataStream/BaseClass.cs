@@ -300,8 +300,8 @@ namespace syraVik.DataStream
                     System.Collections.Generic.List<string> _vars = this.Instruments.Select(x => x.Value).ToList();
                     if (_vars.Count > 0)
                     {
-                        string imherereek = String.Join(" ", _vars.Select(x => x.ToString()));
-                        s += imherereek;
+                        string instruments = String.Join(" ", _vars.Select(x => x.ToString()));
+                        s += instruments;
                     }
                 }
                 s += this.IsShortIdentifiers.ToString();

@@ -214,14 +214,14 @@ namespace syraVik.DataStream
                 }
 
                 // Null or empty Tokens give the same key as having no token part.
-                var nieuweLijst = this.Tokens.Select(x => x.Value).ToList<string>();
+                var tokens = this.Tokens.Select(x => x.Value).ToList<string>();
 
-                if (nieuweLijst.Count <= 0)
+                if (tokens.Count <= 0)
                 {
                     return _ref.ToUpper();
                 }
 
-                _ref += string.Join(" ", nieuweLijst.Select(x => x.ToString()));
+                _ref += string.Join(" ", tokens.Select(x => x.ToString()));
 
                 return _ref.ToUpper();
             }

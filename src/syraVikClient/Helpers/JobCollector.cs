@@ -40,19 +40,19 @@ namespace syraVikClient.Helpers
         {
             if (!_dispose)
             {
-                int pengingCount = 0;
+                int pendingCount = 0;
 
                 lock (this._locker)
                 {
                     _pending.Add(value);
-                    pengingCount = _pending.Count;
+                    pendingCount = _pending.Count;
                     // Queuing again clears the cancel flag set by Reset.
                     _cancel = false;
                 }
 
                 // More than 10 waiting actions pause the caller for about 1 ms as light
                 // back-pressure; nothing sets this event, so the wait always runs out.
-                if (pengingCount > 10)
+                if (pendingCount > 10)
                 {
                     this._blocker.WaitOne(1);
                 }
