@@ -35,7 +35,7 @@ namespace RSACrypt.Crypto
         {
             keybitsize = bitsize;
             //Экспонента.
-            IntBig e = (IntBig)PUBLICEXPONENT;
+            IntBig e = PUBLICEXPONENT;
             //Сгенерировать простое число p.
             IntBig p = primenumbergenerator.GetPrime(bitsize / 2, MILLERRABINROUND);
             //Сгенерировать простое число q.
@@ -58,29 +58,26 @@ namespace RSACrypt.Crypto
                 p = q;
                 q = temp;
             }
-            IntBig P = p;
-            IntBig Q = q;
-            IntBig E = e;
             //Модуль.
-            IntBig n = P * Q;
+            IntBig n = p * q;
             //Функция Эйлера.
-            IntBig M = ((P - 1) * (Q - 1));
+            IntBig M = ((p - 1) * (q - 1));
             //Экспонента должна быть взаимно проста с фи, иначе берутся новые p и q.
-            IntBig g = Algebra.GCD(M, E);
+            IntBig g = Algebra.GCD(M, e);
             if (g != 1)
             {
                 return Generate(keybitsize);
             }
             //(x,y) = ExtendEuclid(e, фи).
-            IntBig d = Algebra.ExtendedEuclid(E, M);
-            IntBig dp = d % (P - 1);
-            IntBig dq = d % (Q - 1);
-            IntBig qinv = Algebra.ModInverse(Q, P);
+            IntBig d = Algebra.ExtendedEuclid(e, M);
+            IntBig dp = d % (p - 1);
+            IntBig dq = d % (q - 1);
+            IntBig qinv = Algebra.ModInverse(q, p);
 
             RSAParameters rsaparams = new RSAParameters();
-            rsaparams.P = P.GetBytes();
-            rsaparams.Q = Q.GetBytes();
-            rsaparams.Exponent = E.GetBytes();
+            rsaparams.P = p.GetBytes();
+            rsaparams.Q = q.GetBytes();
+            rsaparams.Exponent = e.GetBytes();
             rsaparams.Modulus = n.GetBytes();
             rsaparams.D = NormalizeArrayLength(d.GetBytes(), keybitsize / 8);
             rsaparams.DP = NormalizeArrayLength(dp.GetBytes(), keybitsize / 16);

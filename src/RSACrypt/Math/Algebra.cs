@@ -82,7 +82,7 @@ namespace RSACrypt.Math
 		public static IntBig ModInverse(IntBig a, IntBig m)
 		{
 			IntBig m0 = m;
-			IntBig y = (IntBig)0, x = (IntBig)1;
+			IntBig y = 0, x = 1;
 
 			while (a != 0)
 			{
@@ -110,8 +110,8 @@ namespace RSACrypt.Math
 				return x + n;
 			}
 
-			IntBig temp = (IntBig)0;
-			IntBig A = (IntBig)1;
+			IntBig temp = 0;
+			IntBig A = 1;
 			IntBig temporary = n;
 			IntBig partN = temporary % x;
 			IntBig nc = temporary / x;
@@ -166,7 +166,7 @@ namespace RSACrypt.Math
 		/// </summary>
 		internal static IntBig Modolus(IntBig x, IntBig y, IntBig n)
 		{
-			IntBig partN = (IntBig)1;
+			IntBig partN = 1;
 			IntBig partX = x;
 			IntBig partY = y;
 			

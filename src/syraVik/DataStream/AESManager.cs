@@ -17,8 +17,7 @@ namespace syraVik.DataStream
         public static byte[] GenerateKey()
         {
             Rfc2898DeriveBytes PBKDF2 = new Rfc2898DeriveBytes(Guid.NewGuid().ToString(), Guid.NewGuid().ToByteArray(), 64);
-            byte[] key = PBKDF2.GetBytes(32);
-            return key;
+            return PBKDF2.GetBytes(32);
         }
 
         public static byte[] Encrypt(byte[] key, byte[] data)
@@ -29,16 +28,16 @@ namespace syraVik.DataStream
             byte[] IV = new byte[16];
             Buffer.BlockCopy(IV, 0, IV, 0, IV.Length);
             service.IV = IV;
-            using(MemoryStream eint = new MemoryStream())
+            using(MemoryStream stream = new MemoryStream())
             {
-                using(CryptoStream cs = new CryptoStream(eint, service.CreateEncryptor(), CryptoStreamMode.Write))
+                using(CryptoStream cs = new CryptoStream(stream, service.CreateEncryptor(), CryptoStreamMode.Write))
                 {
                     cs.Write(data, 0, data.Length);
                     cs.FlushFinalBlock();
                     cs.Close();
-                    encrypred = eint.ToArray();
+                    encrypred = stream.ToArray();
                 }
-                eint.Close();
+                stream.Close();
             }
             return encrypred;
         }
@@ -53,16 +52,16 @@ namespace syraVik.DataStream
                 byte[] IV = new byte[16];
                 Buffer.BlockCopy(IV, 0, IV, 0, IV.Length);
                 service.IV = IV;
-                using (MemoryStream eint = new MemoryStream())
+                using (MemoryStream stream = new MemoryStream())
                 {
-                    using (CryptoStream cs = new CryptoStream(eint, service.CreateDecryptor(), CryptoStreamMode.Write))
+                    using (CryptoStream cs = new CryptoStream(stream, service.CreateDecryptor(), CryptoStreamMode.Write))
                     {
                         cs.Write(data, 0, data.Length);
                         cs.Flush();
                         cs.Close();
-                        dencrypted = eint.ToArray();
+                        dencrypted = stream.ToArray();
                     }
-                    eint.Close();
+                    stream.Close();
                 }
             }
             catch

@@ -140,8 +140,7 @@ namespace syraVik.DataStream
         public static Factory.MsgID GetPaketID(byte[] value)
         {
             var reader = new BytesReader(value);
-            var id = (MsgID)reader.GetByte();
-            return id;
+            return (MsgID)reader.GetByte();
         }
 
         public static byte[] CompletePacket(byte msgID, byte[] body, byte[] AES_key = null, bool compress = false)

@@ -32,8 +32,7 @@ namespace syraVikClient.Helpers
             this._pending = new List<Action>();
             this._reseter = new AutoResetEvent(false);
             this._cancelTokenSource = new CancellationTokenSource();
-            CancellationToken cancelToken = this._cancelTokenSource.Token;
-            this._parallelOptions = new ParallelOptions() { MaxDegreeOfParallelism = this._parallelOperations, CancellationToken = cancelToken };
+            this._parallelOptions = new ParallelOptions() { MaxDegreeOfParallelism = this._parallelOperations, CancellationToken = this._cancelTokenSource.Token };
 
             this._thread = new Thread(InvokeActions) { IsBackground = true, Priority = priority };
             this._thread.Start();
