@@ -32,7 +32,7 @@ namespace syraVik.DataStream
 
         public override string[] GetCsvLines()
         {
-            return new[] { "Value", Value }; ;
+            return new[] { "Value", Value };
         }
     }
 
@@ -66,7 +66,7 @@ namespace syraVik.DataStream
 
         public override string[] GetCsvLines()
         {
-            return new[] { "Value", string.Format("{0}", Value) }; ;
+            return new[] { "Value", string.Format("{0}", Value) };
         }
     }
 
@@ -115,7 +115,7 @@ namespace syraVik.DataStream
 
         public override string[] GetCsvLines()
         {
-            return new[] { "PublicKey", PublicKey ?? "" }; ;
+            return new[] { "PublicKey", PublicKey ?? "" };
         }
     }
 
@@ -145,7 +145,6 @@ namespace syraVik.DataStream
 
         public override byte[] GetBytes(byte[] AES_key = null)
         {
-            var writer = new BytesWriter();
             var result = RSAManager.RsaEncryption(this.PublicRSACryptKey, AESKey);
             return Factory.CompletePacket(MsgID, result);
         }
@@ -181,7 +180,7 @@ namespace syraVik.DataStream
 
         public override string[] GetCsvLines()
         {
-            return new[] { "Password", Password ?? "" }; ;
+            return new[] { "Password", Password ?? "" };
         }
     }
 
