@@ -308,10 +308,10 @@ namespace RSACrypt.Crypto
         /// <summary>
         /// Конвертировать ключ из данных.
         /// </summary>
-        private byte[] ConvertKey(string date, string name)
+        private byte[] ConvertKey(string data, string name)
         {
             byte[] key = null;
-            using (StringReader sr = new StringReader(date))
+            using (StringReader sr = new StringReader(data))
             {
                 using (XmlReader reader = XmlReader.Create(sr))
                 {
