@@ -122,7 +122,7 @@ namespace syraVik.DataStream
         public override byte[] GetBytes(byte[] AES_key = null)
         {
             BytesWriter w = new BytesWriter();
-            w.SetData(this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
+            w.SetData(this.LastTradeTime.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture));
             w.SetData(this.QuotationLot);
             w.SetData(this.TradedQty);
             w.SetData(this.OpenInterest);
@@ -136,7 +136,7 @@ namespace syraVik.DataStream
         {
             System.Collections.Generic.List<string> lst = new System.Collections.Generic.List<string>();
             lst.Add(string.Join(",", "LastTradeTime", "QuotationLot", "TradedQty", "OpenInterest", "Open", "High", "Low", "Close"));
-            lst.Add(string.Join(",", this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture), this.QuotationLot, this.TradedQty, this.OpenInterest, this.Open.ToString(_culture), this.High.ToString(_culture), this.Low.ToString(_culture), this.Close.ToString(_culture)));
+            lst.Add(string.Join(",", this.LastTradeTime.ToString(Factory.DATETIME_MASK, _culture), this.QuotationLot, this.TradedQty, this.OpenInterest, this.Open.ToString(_culture), this.High.ToString(_culture), this.Low.ToString(_culture), this.Close.ToString(_culture)));
             return lst.ToArray();
         }
     }
@@ -251,7 +251,7 @@ namespace syraVik.DataStream
         public override byte[] GetBytes(byte[] AES_key = null)
         {
             BytesWriter w = new BytesWriter();
-            w.SetData(this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
+            w.SetData(this.LastTradeTime.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture));
             w.SetData(this.LastTradePrice);
             w.SetData(this.QuotationLot);
             w.SetData(this.TradedQty);
@@ -267,7 +267,7 @@ namespace syraVik.DataStream
         {
             System.Collections.Generic.List<string> lst = new System.Collections.Generic.List<string>();
             lst.Add(string.Join(",", "LastTradeTime", "LastTradePrice", "QuotationLot", "TradedQty", "OpenInterest", "BuyPrice", "BuyQty", "SellPrice", "SellQty"));
-            lst.Add(string.Join(",", this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture), this.LastTradePrice.ToString(_culture), this.QuotationLot, this.TradedQty, this.OpenInterest, this.BuyPrice.ToString(_culture), this.BuyQty, this.SellPrice.ToString(_culture), this.SellQty));
+            lst.Add(string.Join(",", this.LastTradeTime.ToString(Factory.DATETIME_MASK, _culture), this.LastTradePrice.ToString(_culture), this.QuotationLot, this.TradedQty, this.OpenInterest, this.BuyPrice.ToString(_culture), this.BuyQty, this.SellPrice.ToString(_culture), this.SellQty));
             return lst.ToArray();
         }
     }
@@ -524,8 +524,8 @@ namespace syraVik.DataStream
             w.SetData((byte)this.Periodicity);
             w.SetData(this.Period);
             w.SetData(this.InstrumentType);
-            w.SetData(this.From.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
-            w.SetData(this.To.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
+            w.SetData(this.From.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture));
+            w.SetData(this.To.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture));
             w.SetData(this.NonTraded);
             w.SetData(this.UserTag);
 
@@ -655,7 +655,7 @@ namespace syraVik.DataStream
             w.SetData((byte)this.Periodicity);
             w.SetData(this.Period);
             w.SetData(this.InstrumentType);
-            w.SetData(this.Date.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
+            w.SetData(this.Date.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture));
             w.SetData(this.NonTraded);
             w.SetData(this.UserTag);
 
@@ -764,7 +764,7 @@ namespace syraVik.DataStream
         {
             byte[] data = new byte[0];
             BytesWriter w = new BytesWriter();
-            w.SetData(this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
+            w.SetData(this.LastTradeTime.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture));
             data = BytesWriter.InsertBytes(Factory.CompletePacket(this.MsgID, w.GetBytes(), null, false), data);
             data = BytesWriter.InsertBytes(Factory.GetBytesBlock<DS_SnapshotResultItem>(this.Result), data);
 
@@ -856,7 +856,7 @@ namespace syraVik.DataStream
             BytesWriter w = new BytesWriter();
             w.SetData(this.InstrumentIdentifier);
             w.SetData(this.Exchange);
-            w.SetData(this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
+            w.SetData(this.LastTradeTime.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture));
             w.SetData(this.TradedQty);
             w.SetData(this.OpenInterest);
             w.SetData(this.Open);
@@ -874,7 +874,7 @@ namespace syraVik.DataStream
             System.Collections.Generic.List<string> lst = new System.Collections.Generic.List<string>();
             lst.Add(string.Join(",", "InstrumentIdentifier", "Exchange",
                 "LastTradeTime", "TradedQty", "OpenInterest", "Open", "High", "Low", "Close", "BackadjustedInstrumentIdentifier", "TokenNumber"));
-            lst.Add(string.Join(",", this.InstrumentIdentifier, this.Exchange, this.LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture),
+            lst.Add(string.Join(",", this.InstrumentIdentifier, this.Exchange, this.LastTradeTime.ToString(Factory.DATETIME_MASK, _culture),
                 this.TradedQty, this.OpenInterest, this.Open.ToString(_culture), this.High.ToString(_culture), this.Low.ToString(_culture), this.Close.ToString(_culture),
                 this.BackadjustedInstrumentIdentifier, this.TokenNumber));
             return lst.ToArray();

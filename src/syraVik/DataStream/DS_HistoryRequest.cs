@@ -17,8 +17,8 @@ namespace syraVik.DataStream
         /// The key includes the internal limits as well, so requests that differ only in
         /// LimitationHistoryFrom or OnlyAfterMarket are kept apart. Delay is left out of the key.
         /// </summary>
-        public override string RefState { get { return ("History:" + Exchange + InstrumentIdentifier + IsShortIdentifier + To.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture)
-            + From.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture) + Max + Periodicity.ToString() + Period + LimitationHistoryFrom.Ticks.ToString() + 
+        public override string RefState { get { return ("History:" + Exchange + InstrumentIdentifier + IsShortIdentifier + To.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture)
+            + From.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture) + Max + Periodicity.ToString() + Period + LimitationHistoryFrom.Ticks.ToString() + 
             OnlyAfterMarket.ToString()).ToUpper(); } } 
 
         string _instrumentIdentifier;
@@ -72,8 +72,8 @@ namespace syraVik.DataStream
             BytesWriter bw= new BytesWriter();
             bw.SetData(Exchange);
             bw.SetData(InstrumentIdentifier);
-            bw.SetData(From.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
-            bw.SetData(To.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+            bw.SetData(From.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
+            bw.SetData(To.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
             bw.SetData(Max);
             bw.SetData((Byte)Periodicity);
             bw.SetData(Period);
@@ -86,7 +86,7 @@ namespace syraVik.DataStream
         {
             List<string> lines = new List<string>();
             lines.Add(String.Join(",", new[] { "Exchange", "InstrumentIdentifier", "From", "To", "Max", "Periodicity", "Period", "IsShortIdentifier", "UserTag" }));               //title
-            lines.Add(String.Join(",", new object[] { Exchange, InstrumentIdentifier, From.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture), To.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture), Max, Periodicity, Period, IsShortIdentifier, UserTag }));    //data
+            lines.Add(String.Join(",", new object[] { Exchange, InstrumentIdentifier, From.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture), To.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture), Max, Periodicity, Period, IsShortIdentifier, UserTag }));    //data
 
             return lines.ToArray();
         }

@@ -172,7 +172,7 @@ namespace syraVik.DataStream
             BytesWriter writer = new BytesWriter();
             // The time is sent as invariant-culture text and read back through ParseDateSpec.
             // Changing this format changes the wire format.
-            writer.SetData(this.ServerTime.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
+            writer.SetData(this.ServerTime.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture));
             writer.SetData(this.Identifier);
             writer.SetData(this.Message);
             writer.SetData(this.Exchange);
@@ -197,7 +197,7 @@ namespace syraVik.DataStream
             // Values are joined without quoting, so a comma inside Message or Identifier shifts
             // the CSV columns.
             lines.Add(string.Join(",", new string[] {
-                this.ServerTime.ToString("M/d/yyyy h:mm:ss tt", _culture),
+                this.ServerTime.ToString(Factory.DATETIME_MASK, _culture),
                 this.Identifier,
                 this.Message,
                 this.Exchange

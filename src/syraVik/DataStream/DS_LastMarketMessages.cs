@@ -227,7 +227,7 @@ namespace syraVik.DataStream
         {
             BytesWriter writer = new BytesWriter();
             // Invariant-culture time text, parsed back by ParseDateSpec; both sides must agree.
-            writer.SetData(this.ServerTime.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
+            writer.SetData(this.ServerTime.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture));
             writer.SetData(this.SessionID);
             writer.SetData(this.MarketType);
             writer.SetData(this.Exchange);
@@ -252,7 +252,7 @@ namespace syraVik.DataStream
             // Object[] is used so that SessionID is formatted by string.Join. Fields are not
             // quoted.
             lines.Add(string.Join(",", new Object[] {
-                this.ServerTime.ToString("M/d/yyyy h:mm:ss tt", _culture),
+                this.ServerTime.ToString(Factory.DATETIME_MASK, _culture),
                 this.SessionID,
                 this.MarketType,
                 this.Exchange

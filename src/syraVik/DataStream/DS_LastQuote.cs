@@ -198,8 +198,8 @@ namespace syraVik.DataStream
             w.SetData(Exchange);
             w.SetData(InstrumentIdentifier);
             // The invariant culture keeps the wire text the same on every machine's locale.
-            w.SetData(LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
-            w.SetData(ServerTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+            w.SetData(LastTradeTime.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
+            w.SetData(ServerTime.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
             w.SetData(AverageTradedPrice);
             w.SetData(BuyPrice);
             w.SetData(BuyQty);
@@ -259,8 +259,8 @@ namespace syraVik.DataStream
             // differ from the wire text. The numbers use _culture too.
             lines.Add(string.Join(",", new object[] { Exchange,
                                                                        InstrumentIdentifier,
-                                                                       LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture),
-                                                                       ServerTime.ToString("M/d/yyyy h:mm:ss tt", _culture),
+                                                                       LastTradeTime.ToString(Factory.DATETIME_MASK, _culture),
+                                                                       ServerTime.ToString(Factory.DATETIME_MASK, _culture),
                                                                        AverageTradedPrice.ToString(_culture),
                                                                        BuyPrice.ToString(_culture),
                                                                        BuyQty,

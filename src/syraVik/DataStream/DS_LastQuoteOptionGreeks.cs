@@ -123,7 +123,7 @@ namespace syraVik.DataStream
                 this.Token = reader.GetString();
                 this.Exchange = reader.GetString();
                 // The time text must match what ParseDateSpec accepts; GetBytes writes it as
-                // "M/d/yyyy h:mm:ss tt" in the invariant culture.
+                // Factory.DATETIME_MASK in the invariant culture.
                 this.Timestamp = Factory.ParseDateSpec(reader.GetString());
                 this.IV = reader.GetDouble();
                 this.Delta = reader.GetDouble();
@@ -150,7 +150,7 @@ namespace syraVik.DataStream
             // Token comes before Exchange to match the reading constructor.
             writer.SetData(Token);
             writer.SetData(Exchange);
-            writer.SetData(Timestamp.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+            writer.SetData(Timestamp.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
             writer.SetData(IV);
             writer.SetData(Delta);
             writer.SetData(Theta);
@@ -177,7 +177,7 @@ namespace syraVik.DataStream
 
             // The CSV puts Exchange before Token, unlike the wire order, and every double keeps at
             // most two decimals.
-            toReturn.Add(string.Join(",", Exchange, Token, Timestamp.ToString("M/d/yyyy h:mm:ss tt", _culture), IV.ToString(_numFormat, _culture), Delta.ToString(_numFormat, _culture), Theta.ToString(_numFormat, _culture), Vega.ToString(_numFormat, _culture), Gamma.ToString(_numFormat, _culture), IVVwap.ToString(_numFormat, _culture), Vanna.ToString(_numFormat, _culture),
+            toReturn.Add(string.Join(",", Exchange, Token, Timestamp.ToString(Factory.DATETIME_MASK, _culture), IV.ToString(_numFormat, _culture), Delta.ToString(_numFormat, _culture), Theta.ToString(_numFormat, _culture), Vega.ToString(_numFormat, _culture), Gamma.ToString(_numFormat, _culture), IVVwap.ToString(_numFormat, _culture), Vanna.ToString(_numFormat, _culture),
                 Charm.ToString(_numFormat, _culture), Speed.ToString(_numFormat, _culture), Zomma.ToString(_numFormat, _culture), Color.ToString(_numFormat, _culture), Volga.ToString(_numFormat, _culture), Veta.ToString(_numFormat, _culture), ThetaGammaRatio.ToString(_numFormat, _culture), ThetaVegaRatio.ToString(_numFormat, _culture), DTR.ToString(_numFormat, _culture)));
 
             return toReturn.ToArray();

@@ -158,7 +158,7 @@ namespace syraVik.DataStream
                 var reader = new BytesReader(reqBody);
                 this.Exchange = reader.GetString();
                 this.InstrumentIdentifier = reader.GetString();
-                // The time arrives as text; GetBytes writes it as "M/d/yyyy h:mm:ss tt" in the
+                // The time arrives as text; GetBytes writes it as Factory.DATETIME_MASK in the
                 // invariant culture, for example "3/7/2024 2:05:09 PM".
                 this.LastTradeTime = Factory.ParseDateSpec(reader.GetString());
                 this.AverageTradedPrice = reader.GetDouble();
@@ -211,7 +211,7 @@ namespace syraVik.DataStream
             var writer = new BytesWriter();
             writer.SetData(Exchange);
             writer.SetData(InstrumentIdentifier);
-            writer.SetData(LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+            writer.SetData(LastTradeTime.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
             writer.SetData(AverageTradedPrice);
             writer.SetData(BuyPrice);
             writer.SetData(BuyQty);
@@ -262,7 +262,7 @@ namespace syraVik.DataStream
 
             // Integers are written with default formatting, PreOpen is written in lowercase, and
             // the time uses _culture rather than the invariant culture used on the wire.
-            toReturn.Add(string.Join(",", Exchange, InstrumentIdentifier, LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture), AverageTradedPrice.ToString(_numFormat, _culture), BuyPrice.ToString(_numFormat, _culture), BuyQty,
+            toReturn.Add(string.Join(",", Exchange, InstrumentIdentifier, LastTradeTime.ToString(Factory.DATETIME_MASK, _culture), AverageTradedPrice.ToString(_numFormat, _culture), BuyPrice.ToString(_numFormat, _culture), BuyQty,
                 Close.ToString(_numFormat, _culture), High.ToString(_numFormat, _culture), LastTradePrice.ToString(_numFormat, _culture), LastTradeQty, Low.ToString(_numFormat, _culture), Open.ToString(_numFormat, _culture), OpenInterest, PreOpen.ToString().ToLower(), QuotationLot.ToString(_numFormat, _culture), SellPrice.ToString(_numFormat, _culture),
                 SellQty, TotalQtyTraded, Value.ToString(_numFormat, _culture), PriceChange.ToString(_numFormat, _culture), PriceChangePercentage.ToString(_numFormat, _culture), OpenInterestChange, IV.ToString(_numFormat, _culture), Delta.ToString(_numFormat, _culture), Theta.ToString(_numFormat, _culture), Vega.ToString(_numFormat, _culture), Gamma.ToString(_numFormat, _culture), IVVwap.ToString(_numFormat, _culture), Vanna.ToString(_numFormat, _culture),
                 Charm.ToString(_numFormat, _culture), Speed.ToString(_numFormat, _culture), Zomma.ToString(_numFormat, _culture), Color.ToString(_numFormat, _culture), Volga.ToString(_numFormat, _culture), Veta.ToString(_numFormat, _culture), ThetaGammaRatio.ToString(_numFormat, _culture), ThetaVegaRatio.ToString(_numFormat, _culture), DTR.ToString(_numFormat, _culture)));

@@ -136,7 +136,7 @@ namespace syraVik.DataStream
             var w = new BytesWriter();
             w.SetData(Exchange);
             w.SetData(InstrumentIdentifier);
-            w.SetData(LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+            w.SetData(LastTradeTime.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
             w.SetData(BuyPrice);
             w.SetData(Close);
             w.SetData(LastTradePrice);
@@ -161,7 +161,7 @@ namespace syraVik.DataStream
                                                               }));
             lines.Add(string.Join(",", new object[] { Exchange,
                                                                        InstrumentIdentifier,
-                                                                       LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture),
+                                                                       LastTradeTime.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture),
                                                                        BuyPrice.ToString(_culture),
                                                                        Close.ToString(_culture),
                                                                        LastTradePrice.ToString(_culture),

@@ -133,7 +133,7 @@ namespace syraVik.DataStream
             BytesWriter bw = new BytesWriter();
             bw.SetData(Token);
             bw.SetData(Exchange);
-            bw.SetData(Timestamp.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
+            bw.SetData(Timestamp.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture));
             bw.SetData(IV);
             bw.SetData(Delta);
             bw.SetData(Theta);
@@ -160,7 +160,7 @@ namespace syraVik.DataStream
             lines.Add(string.Join(",", new[] { "Exchange", "Token", "Timestamp", "IV", "Delta", "Theta", "Vega", "Gamma", "IVVwap", "Vanna", "Charm", "Speed", "Zomma", "Color", "Volga", "Veta", "ThetaGammaRatio", "ThetaVegaRatio", "DTR" }));               //title
             // Exchange is written first here even though Token leads on the wire. Numbers are
             // rounded by _numFormat under _culture.
-            lines.Add(string.Join(",", new string[] { Exchange, Token, Timestamp.ToString("M/d/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture),
+            lines.Add(string.Join(",", new string[] { Exchange, Token, Timestamp.ToString(Factory.DATETIME_MASK, System.Globalization.CultureInfo.InvariantCulture),
                 IV.ToString(_numFormat, _culture), Delta.ToString(_numFormat, _culture), Theta.ToString(_numFormat, _culture), Vega.ToString(_numFormat, _culture), Gamma.ToString(_numFormat, _culture), IVVwap.ToString(_numFormat, _culture), Vanna.ToString(_numFormat, _culture),
                 Charm.ToString(_numFormat, _culture), Speed.ToString(_numFormat, _culture), Zomma.ToString(_numFormat, _culture), Color.ToString(_numFormat, _culture), Volga.ToString(_numFormat, _culture), Veta.ToString(_numFormat, _culture),
                 ThetaGammaRatio.ToString(_numFormat, _culture), ThetaVegaRatio.ToString(_numFormat, _culture), DTR.ToString(_numFormat, _culture) }));    //data

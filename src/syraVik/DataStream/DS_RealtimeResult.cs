@@ -116,8 +116,8 @@ namespace syraVik.DataStream
             
             // This must stay the same pattern that ParseDateSpec reads back, with seconds only, so
             // milliseconds are dropped on the round trip.
-            bw.SetData(LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
-            bw.SetData(ServerTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+            bw.SetData(LastTradeTime.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
+            bw.SetData(ServerTime.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
 
             bw.SetData(AverageTradedPrice);
             bw.SetData(BuyPrice);
@@ -152,7 +152,7 @@ namespace syraVik.DataStream
             lines.Add(String.Join(",", new[] { "Exchange", "InstrumentIdentifier", "LastTradeTime", "ServerTime", "AverageTradedPrice", "BuyPrice", "BuyQty", "Close", "High", "Low", "LastTradePrice", "LastTradeQty", "Open", "OpenInterest", "QuotationLot", "SellPrice", "SellQty", "TotalQtyTraded", "Value", "PreOpen", "BackadjustedInstrumentIdentifier", "PriceChange", "PriceChangePercentage", "OpenInterestChange" }));               //title
             // Doubles are formatted with _culture, so a decimal comma cannot split a value into two
             // columns.
-            lines.Add(String.Join(",", new object[] { Exchange, InstrumentIdentifier, LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture), ServerTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture), AverageTradedPrice.ToString(_culture), BuyPrice.ToString(_culture), BuyQty, Close.ToString(_culture), High.ToString(_culture), Low.ToString(_culture), LastTradePrice.ToString(_culture), LastTradeQty, Open.ToString(_culture), OpenInterest, QuotationLot.ToString(_culture), SellPrice.ToString(_culture), SellQty, TotalQtyTraded, Value.ToString(_culture), PreOpen, BackadjustedInstrumentIdentifier, PriceChange.ToString(_culture), PriceChangePercentage.ToString(_culture), OpenInterestChange }));    //data
+            lines.Add(String.Join(",", new object[] { Exchange, InstrumentIdentifier, LastTradeTime.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture), ServerTime.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture), AverageTradedPrice.ToString(_culture), BuyPrice.ToString(_culture), BuyQty, Close.ToString(_culture), High.ToString(_culture), Low.ToString(_culture), LastTradePrice.ToString(_culture), LastTradeQty, Open.ToString(_culture), OpenInterest, QuotationLot.ToString(_culture), SellPrice.ToString(_culture), SellQty, TotalQtyTraded, Value.ToString(_culture), PreOpen, BackadjustedInstrumentIdentifier, PriceChange.ToString(_culture), PriceChangePercentage.ToString(_culture), OpenInterestChange }));    //data
 
             return lines.ToArray();
         }

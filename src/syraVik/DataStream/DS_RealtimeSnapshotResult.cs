@@ -135,7 +135,7 @@ namespace syraVik.DataStream
             bw.SetData(Exchange);
             bw.SetData(InstrumentIdentifier);
             bw.SetData((Byte)Periodicity);
-            bw.SetData(LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+            bw.SetData(LastTradeTime.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
             bw.SetData(TradedQty);
             bw.SetData(OpenInterest);
             bw.SetData(Open);
@@ -151,7 +151,7 @@ namespace syraVik.DataStream
             List<string> lines = new List<string>();
             lines.Add(String.Join(",", new[] { "Exchange", "InstrumentIdentifier", "Periodicity", "LastTradeTime", "TradedQty", "OpenInterest", "Open", "High", "Low", "Close", "Period" }));               //title
             // This line formats the date with _culture, while GetBytes uses the invariant culture.
-            lines.Add(String.Join(",", new object[] { Exchange, InstrumentIdentifier, Periodicity, LastTradeTime.ToString("M/d/yyyy h:mm:ss tt", _culture), TradedQty, OpenInterest, Open.ToString(_culture), High.ToString(_culture), Low.ToString(_culture), Close.ToString(_culture), Period }));    //data
+            lines.Add(String.Join(",", new object[] { Exchange, InstrumentIdentifier, Periodicity, LastTradeTime.ToString(Factory.DATETIME_MASK, _culture), TradedQty, OpenInterest, Open.ToString(_culture), High.ToString(_culture), Low.ToString(_culture), Close.ToString(_culture), Period }));    //data
 
             return lines.ToArray();
         }

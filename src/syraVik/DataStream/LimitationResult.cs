@@ -324,7 +324,7 @@ namespace syraVik.DataStream
 
             // Uses the invariant culture and a fixed pattern so both ends agree regardless of
             // locale. For example, 3 March 2024 at 14:05:00 gives "3/3/2024 2:05:00 PM".
-            body.SetData(ExpirationDate == null ? string.Empty : ExpirationDate.Value.ToString("M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+            body.SetData(ExpirationDate == null ? string.Empty : ExpirationDate.Value.ToString(Factory.DATETIME_MASK, CultureInfo.InvariantCulture));
             
             body.SetData(Enabled);
 
